@@ -1,0 +1,63 @@
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Xml.Serialization;
+
+namespace sat_ws
+{
+    /*
+    * Performs a verification request using the given request id 
+    * and the given token
+    */
+    class Verification
+    {
+        private string id;
+        private string token;
+
+        public Verification(string idRequest, string token)
+        {
+            this.id = idRequest;
+            this.token = token;
+        }
+
+        /*
+        * Performs a verification request to the SAT server
+        * Returns the verification response
+        */
+        public Verifier.RespuestaVerificaSolicitudDescMasTercero MakeRequest (string path, string password)
+        {
+            Verifier.VerificaSolicitudDescargaServiceClient client = new Verifier.VerificaSolicitudDescargaServiceClient();
+            Verifier.RespuestaVerificaSolicitudDescMasTercero response = null;
+            
+            // The Authorization header applies to every poll made inside this scope.
+            using (new OperationContextScope((IContextChannel)client.InnerChannel))
+            {
+                // Add a HTTP Header to an outgoing request
+                HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
+                requestMessage.Headers["Authorization"] = "WRAP access_token=\"" + this.token + "\"";
+                OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = requestMessage;
+
+                // Verify the request until its state is 3
+                do
+                {
+                    // Each poll builds a new request, which reloads the certificate and re-signs
+                    // it.
+                    response = client.VerificaSolicitudDescarga(Request (path, password));
+
+                } while (response.EstadoSolicitud != 3);
+            }
+
+            return response;
+        }
+
+        private Verifier.VerificaSolicitudDescargaMasivaTercero Request (string path, string password)
+        {
+            Verifier.VerificaSolicitudDescargaMasivaTercero request = new Verifier.VerificaSolicitudDescargaMasivaTercero();
+            
+            request.IdSolicitud = this.id;
+            request.RfcSolicitante = "AAA010101AAA";
+            request.Signature = new Signer (path, password).SignatureV();
+
+            return request;
+        }
+    }
+}
