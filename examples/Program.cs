@@ -1,0 +1,30 @@
+using System;
+using System.Data;
+
+namespace Ejemplos
+{
+    /// <summary>
+    /// One short example per library: Ejemplos.exe database
+    /// </summary>
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "database": BaseDeDatos(); break;
+                default: Console.WriteLine("Uso: Ejemplos.exe database"); break;
+            }
+        }
+
+        // DataBase.conn: guarda una factura y la lista de nuevo.
+        static void BaseDeDatos()
+        {
+            var db = new DataBase.conn();
+            string uuid = Guid.NewGuid().ToString().ToUpper();
+            db.insertarDato(uuid, "I", "116.00", "AAA010101AAA", "EMISOR SA", "XAXX010101000", "PUBLICO EN GENERAL", DateTime.Today.ToString("yyyy-MM-dd"), "Vigente", uuid + ".xml", "{}");
+            foreach (DataRow row in db.getFacturas().Rows)
+                Console.WriteLine(row["UUID"] + " " + row["TipoDeComprobante"] + " " + row["Total"] + " " + row["EmisorRfc"] + " " + row["Status"]);
+        }
+    }
+}
