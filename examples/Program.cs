@@ -4,7 +4,7 @@ using System.Data;
 namespace Ejemplos
 {
     /// <summary>
-    /// One short example per library: Ejemplos.exe database
+    /// One short example per library: Ejemplos.exe database | pdf <factura.xml>
     /// </summary>
     class Program
     {
@@ -13,7 +13,8 @@ namespace Ejemplos
             switch (args.Length > 0 ? args[0] : "")
             {
                 case "database": BaseDeDatos(); break;
-                default: Console.WriteLine("Uso: Ejemplos.exe database"); break;
+                case "pdf": Console.WriteLine(new Clases.generarPDF().crearPDF(args[1]) ?? "No se pudo generar el PDF"); break;
+                default: Console.WriteLine("Uso: Ejemplos.exe database | pdf <factura.xml>"); break;
             }
         }
 

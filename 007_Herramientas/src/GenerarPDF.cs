@@ -248,7 +248,7 @@ namespace Herramientas
                 // One QR file in the chosen folder is overwritten for every invoice. XMLWorker
                 // reads it from this path during ParseXHtml, so it must stay on disk until the PDF
                 // has been written and is deleted only afterwards.
-                ImagenQr = txtPath.Text.Trim() + "\\img.png";
+                ImagenQr = Path.Combine(txtPath.Text.Trim(), "img.png");
 
                 QRCodeGenerator qrGenerator = new QRCodeGenerator();
                 // Level Q lets the symbol be read with roughly a quarter of it damaged.

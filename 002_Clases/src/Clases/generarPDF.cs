@@ -20,7 +20,7 @@ namespace Clases
         /// <summary>
         /// Shared working folder for the QR image, under the application base directory.
         /// </summary>
-        static String ruta = AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\QR\";
+        static String ruta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuracion", "QR");
         /// <summary>
         /// Returns the PDF path, or null on any failure; errors are swallowed and never rethrown.
         /// </summary>
@@ -238,7 +238,7 @@ namespace Clases
                 // and UUID, with no host part.
                 string qr_url = "?re=" + rfc + "&rr=" + rfcReceptor + "&tt=" + total + "&id=" + UUID;
                 // A fixed file name, so concurrent calls overwrite each other's QR image.
-                qrPath = ruta + "img.png";
+                qrPath = Path.Combine(ruta, "img.png");
 
                 //Create image
                 QRCodeGenerator generadorQr1 = new QRCodeGenerator();
