@@ -18,6 +18,17 @@ namespace Tests
             return ruta;
         }
 
+        /// <summary>
+        /// What the programs' app.config does: points the service settings at the stand-in server,
+        /// which it starts.
+        /// </summary>
+        public static void Servidor()
+        {
+            ServidorSAT.Servidor.Iniciar();
+            var ajustes = (System.Configuration.SettingsBase)typeof(Herramientas.Validar).Assembly.GetType("Herramientas.Properties.Settings").GetProperty("Default").GetValue(null);
+            ajustes["Herramientas_mx_gob_sat_facturaelectronica_consultaqr_ConsultaCFDIService"] = ServidorSAT.Servidor.Direccion + "ConsultaCFDIService.svc";
+        }
+
         /// <summary>Points DataBase.conn at a new SQLite file and returns a conn over it.</summary>
         public static DataBase.conn BaseNueva()
         {
@@ -75,7 +86,12 @@ namespace Tests
 
         public static T Campo<T>(object objeto, string nombre)
         {
-            return (T)objeto.GetType().GetField(nombre, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(objeto);
+            for (Type tipo = objeto.GetType(); ; tipo = tipo.BaseType)
+            {
+                FieldInfo campo = tipo.GetField(nombre, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (campo != null)
+                    return (T)campo.GetValue(objeto);
+            }
         }
 
         public static void Texto(object form, string control, string texto)
@@ -87,7 +103,7 @@ namespace Tests
         /// Runs a handler of the form; every MessageBox (or other dialog form) it opens is closed from a
         /// timer and its text returned.
         /// </summary>
-        public static List<string> Ejecutar(object form, string metodo)
+        public static List<string> Ejecutar(object form, string metodo, string guardarComo = null, Func<bool> terminado = null)
         {
             var mensajes = new List<string>();
             var timer = new Timer { Interval = 50 };
@@ -97,6 +113,13 @@ namespace Tests
                 {
                     if (abierta == form || !abierta.Modal)
                         continue;
+                    FieldInfo dueno = abierta.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
+                    if (dueno != null && dueno.GetValue(abierta) is FileDialog dialogo && guardarComo != null)
+                    {
+                        Campo<ComboBox>(dialogo, "fileNameComboBox").Text = guardarComo;
+                        Campo<Button>(dialogo, "openSaveButton").PerformClick();
+                        continue;
+                    }
                     mensajes.Add(TextoDe(abierta));
                     abierta.Close();
                 }
@@ -106,6 +129,12 @@ namespace Tests
             {
                 form.GetType().GetMethod(metodo, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                     .Invoke(form, new object[] { form, EventArgs.Empty });
+                var limite = DateTime.Now.AddSeconds(60);
+                while (terminado != null && !terminado() && DateTime.Now < limite)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
             }
             finally
             {
@@ -125,6 +154,27 @@ namespace Tests
         {
             string pdf = System.Text.Encoding.GetEncoding(28591).GetString(File.ReadAllBytes(archivo));
             return System.Text.RegularExpressions.Regex.Matches(pdf, @"/Subtype\s*/Image").Count;
+        }
+
+        /// <summary>The text cells of an .xls sheet written by CrearExcel, by row and column.</summary>
+        public static Dictionary<int, Dictionary<int, string>> LeerXls(string archivo)
+        {
+            var filas = new Dictionary<int, Dictionary<int, string>>();
+            using (var lector = new BinaryReader(File.OpenRead(archivo)))
+            {
+                while (lector.BaseStream.Position < lector.BaseStream.Length)
+                {
+                    ushort tipo = lector.ReadUInt16(), largo = lector.ReadUInt16();
+                    byte[] datos = lector.ReadBytes(largo);
+                    if (tipo != 0x0204)
+                        continue;
+                    int fila = BitConverter.ToUInt16(datos, 0), columna = BitConverter.ToUInt16(datos, 2);
+                    if (!filas.ContainsKey(fila))
+                        filas[fila] = new Dictionary<int, string>();
+                    filas[fila][columna] = System.Text.Encoding.GetEncoding(1252).GetString(datos, 8, BitConverter.ToUInt16(datos, 6));
+                }
+            }
+            return filas;
         }
 
         /// <summary>The text drawn on every page of a PDF (literal strings of its content streams).</summary>

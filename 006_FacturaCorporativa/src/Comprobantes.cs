@@ -81,7 +81,7 @@ namespace Factura_Corporativa
             //1. Obtiene el JSON
             Json = regresarJSON(xml);
             //2. Obtenemos la Clase
-            Factura_Corporativa.Clases.General.Factura comprobante = Factura_Corporativa.Clases.General.Factura.FromJson(Json);
+            Clases.General.Factura comprobante = Clases.General.Factura.FromJson(Json);
             //Utilizamos solo la clase Factura 
             //3. Si no se obtuvo el timbre fiscal digital se lee del JSON; los datos faltantes se marcan como factura mal formada
             if (comprobante.CfdiComprobante.CfdiComplemento.TfdTimbreFiscalDigital == null)            
@@ -89,7 +89,7 @@ namespace Factura_Corporativa
                 // Fallback for when the typed class did not bind the stamp. The JSON key has no
                 // "tfd:" prefix here.
                 JObject product = JObject.Parse(Json);
-                Factura_Corporativa.Clases.General.TfdTimbreFiscalDigital timbre = new Factura_Corporativa.Clases.General.TfdTimbreFiscalDigital();
+                Clases.General.TfdTimbreFiscalDigital timbre = new Clases.General.TfdTimbreFiscalDigital();
                 // Unlike the optional fields below, FechaTimbrado and UUID are read without a null
                 // check. If either is missing, this throws and the file is not processed.
                 timbre.FechaTimbrado = Convert.ToDateTime(product["cfdi:Comprobante"]["cfdi:Complemento"]["TimbreFiscalDigital"]["@FechaTimbrado"]);
@@ -154,9 +154,9 @@ namespace Factura_Corporativa
             try
             {
                 string status = "";
-                using (Factura_Corporativa.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService cancela = new Factura_Corporativa.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService())
+                using (Herramientas.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService cancela = new Herramientas.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService())
                 {
-                    Factura_Corporativa.mx.gob.sat.facturaelectronica.consultaqr.Acuse acuse = new Factura_Corporativa.mx.gob.sat.facturaelectronica.consultaqr.Acuse();
+                    Herramientas.mx.gob.sat.facturaelectronica.consultaqr.Acuse acuse = new Herramientas.mx.gob.sat.facturaelectronica.consultaqr.Acuse();
                     // The query uses the same re/rr/tt/id keys as the stamp's QR code. Total is
                     // formatted with the current culture's decimal rules.
                     acuse = cancela.Consulta("?re=" + RfcEmisor + "&rr=" + RfcReceptor + "&tt=" + Total + "&id=" + UUID);
@@ -172,7 +172,7 @@ namespace Factura_Corporativa
             }
         }
 
-        private void llenarInformacionGeneral(Factura_Corporativa.Clases.General.Factura factura, string xml)
+        private void llenarInformacionGeneral(Clases.General.Factura factura, string xml)
         {
             try
             {
@@ -221,7 +221,7 @@ namespace Factura_Corporativa
             DataBase.conn conexion = new DataBase.conn();
         }
 
-        private void insertaraDB(Factura_Corporativa.Clases.General.Factura factura)
+        private void insertaraDB(Clases.General.Factura factura)
         {
             DataBase.conn conexion = new DataBase.conn();
             conexion.insertarDato(factura);
@@ -251,6 +251,8 @@ namespace Factura_Corporativa
             // Keeps the text after the last backslash, so "C:\Descargas\a.xml" gives "a.xml". A
             // path with no backslash is returned whole.
             string name = xml.Split("\\".ToCharArray())[xml.Split("\\".ToCharArray()).Count() - 1].ToString();
+            if (ruta != "")
+                System.IO.Directory.CreateDirectory(ruta);
             // When a file with the same name already exists in the destination, the incoming file
             // is deleted instead of moved, so only the first copy is kept.
             if (!System.IO.File.Exists(ruta + name))
@@ -287,7 +289,7 @@ namespace Factura_Corporativa
             return tipodecomprobante[0].ToString().ToUpper();
         }
 
-        private Factura_Corporativa.Clases.General.Factura cfdiRelacionado(Factura_Corporativa.Clases.General.Factura factura)
+        private Clases.General.Factura cfdiRelacionado(Clases.General.Factura factura)
         {
             XmlDocument doc = new XmlDocument();
             // This is loaded from disk a second time, by path, so the file must not have been

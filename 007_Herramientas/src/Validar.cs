@@ -457,6 +457,11 @@ namespace Herramientas
             this.txtCarpeta.Size = new System.Drawing.Size(356, 22);
             this.txtCarpeta.TabIndex = 5;
             // 
+            // backgroundWorker1
+            // 
+            this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
+            this.backgroundWorker1.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
+            // 
             // groupBox1
             // 
             this.groupBox1.Controls.Add(this.btnSeleccionar);

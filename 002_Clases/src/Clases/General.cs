@@ -133,7 +133,7 @@ namespace Clases
             [JsonProperty("@Nombre")]
             public string Nombre { get; set; }
 
-            [JsonProperty("@ReceptorUsoCfdi")]
+            [JsonProperty("@UsoCFDI")]
             public string ReceptorUsoCfdi { get; set; }
         }
 

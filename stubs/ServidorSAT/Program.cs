@@ -1,0 +1,82 @@
+// Stand-in server for the outside services the suite calls (no internet here), on 127.0.0.1:
+// the SAT's published 69-B list, the SAT CFDI status query (consultaqr), the SAT bulk download
+// services and the stamping provider (PAC). They answer from one record of CFDIs (Registro).
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace ServidorSAT
+{
+    public static class Servidor
+    {
+        public const string Direccion = "http://127.0.0.1:8737/";
+        static HttpListener oyente;
+
+        public static void Main(string[] args)
+        {
+            Iniciar(args.Length > 0 ? args[0] : Direccion);
+            Console.WriteLine("Servidor SAT de prueba en " + (args.Length > 0 ? args[0] : Direccion));
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        /// <summary>Starts listening once; later calls do nothing.</summary>
+        public static void Iniciar(string prefijo = Direccion)
+        {
+            lock (typeof(Servidor))
+            {
+                if (oyente != null)
+                    return;
+                oyente = new HttpListener();
+                oyente.Prefixes.Add(prefijo);
+                oyente.Start();
+            }
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext contexto = oyente.GetContext();
+                    ThreadPool.QueueUserWorkItem(_ => Atender(contexto));
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        static void Atender(HttpListenerContext contexto)
+        {
+            try
+            {
+                string ruta = contexto.Request.Url.AbsolutePath.ToLowerInvariant();
+                string cuerpo = new StreamReader(contexto.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                if (ruta.EndsWith(".csv"))
+                    Responder(contexto, 200, "text/csv", File.ReadAllBytes(Path.Combine(Registro.Carpeta, "Listado_Completo_69-B.csv")));
+                else if (ruta.Contains("consultacfdiservice"))
+                    Soap(contexto, 200, ConsultaQR.Responder(XDocument.Parse(cuerpo)));
+                else
+                    Responder(contexto, 404, "text/plain", Encoding.UTF8.GetBytes("No encontrado"));
+            }
+            catch (Exception ex)
+            {
+                Responder(contexto, 500, "text/plain", Encoding.UTF8.GetBytes(ex.Message));
+            }
+        }
+
+        public static readonly XNamespace SoapEnv = "http://schemas.xmlsoap.org/soap/envelope/";
+
+        static void Soap(HttpListenerContext contexto, int estado, XElement cuerpo)
+        {
+            var sobre = new XElement(SoapEnv + "Envelope", new XAttribute(XNamespace.Xmlns + "s", SoapEnv), new XElement(SoapEnv + "Body", cuerpo));
+            Responder(contexto, estado, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(sobre.ToString(SaveOptions.DisableFormatting)));
+        }
+
+        static void Responder(HttpListenerContext contexto, int estado, string tipo, byte[] datos)
+        {
+            contexto.Response.StatusCode = estado;
+            contexto.Response.ContentType = tipo;
+            contexto.Response.ContentLength64 = datos.Length;
+            contexto.Response.OutputStream.Write(datos, 0, datos.Length);
+            contexto.Response.Close();
+        }
+    }
+}
