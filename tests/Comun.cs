@@ -111,11 +111,13 @@ namespace Tests
             {
                 foreach (Form abierta in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (abierta == form || !abierta.Modal)
+                    if (abierta == form || !abierta.Modal || abierta.IsDisposed)
                         continue;
                     FieldInfo dueno = abierta.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic);
                     if (dueno != null && dueno.GetValue(abierta) is FileDialog dialogo && guardarComo != null)
                     {
+                        int formato = Array.IndexOf(dialogo.Filter.Split('|'), "*" + Path.GetExtension(guardarComo)) / 2;
+                        Campo<ComboBox>(dialogo, "fileTypeComboBox").SelectedIndex = Math.Max(formato, 0);
                         Campo<ComboBox>(dialogo, "fileNameComboBox").Text = guardarComo;
                         Campo<Button>(dialogo, "openSaveButton").PerformClick();
                         continue;
@@ -127,7 +129,10 @@ namespace Tests
             timer.Start();
             try
             {
-                form.GetType().GetMethod(metodo, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                Type tipo = form.GetType();
+                while (tipo.GetMethod(metodo, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) == null)
+                    tipo = tipo.BaseType;
+                tipo.GetMethod(metodo, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
                     .Invoke(form, new object[] { form, EventArgs.Empty });
                 var limite = DateTime.Now.AddSeconds(60);
                 while (terminado != null && !terminado() && DateTime.Now < limite)
