@@ -27,6 +27,7 @@ namespace Tests
             ServidorSAT.Servidor.Iniciar();
             var ajustes = (System.Configuration.SettingsBase)typeof(Herramientas.Validar).Assembly.GetType("Herramientas.Properties.Settings").GetProperty("Default").GetValue(null);
             ajustes["Herramientas_mx_gob_sat_facturaelectronica_consultaqr_ConsultaCFDIService"] = ServidorSAT.Servidor.Direccion + "ConsultaCFDIService.svc";
+            ajustes["ListaEFOs"] = ServidorSAT.Servidor.Direccion + "cifras_sat/Documents/Listado_Completo_69-B.csv";
         }
 
         /// <summary>Points DataBase.conn at a new SQLite file and returns a conn over it.</summary>

@@ -27,7 +27,7 @@ namespace Herramientas
         private Button btnFacturasComplementos;
         private Button btnOrdenarNuevo;
 
-        private static String url = @"http://omawww.sat.gob.mx/cifras_sat/Documents/Listado_Completo_69-B.csv";
+        private static String url = Properties.Settings.Default.ListaEFOs;
         private static String archivo = AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\Lista_EFOs.csv";
 
         private Button btnEFOs;
@@ -171,6 +171,7 @@ namespace Herramientas
             }
             else
             {
+                Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\");
                 WebClient myWebClient = new WebClient();
 
                 myWebClient.DownloadFile(url, archivo);
@@ -197,7 +198,7 @@ namespace Herramientas
 
             int lastNonEmptyRow = 0;
 
-            oXL = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            oXL = new Microsoft.Office.Interop.Excel.Application();
 
             // Opened read-only with a tab delimiter, so each CSV line is read as one string from
             // column 1 and split on commas below.
@@ -262,9 +263,9 @@ namespace Herramientas
             oWB.Close(false, null, null);
             oXL.Quit();
 
-            Marshal.ReleaseComObject(oSheet);
-            Marshal.ReleaseComObject(oWB);
-            Marshal.ReleaseComObject(oXL);
+            if (Marshal.IsComObject(oSheet)) Marshal.ReleaseComObject(oSheet);
+            if (Marshal.IsComObject(oWB)) Marshal.ReleaseComObject(oWB);
+            if (Marshal.IsComObject(oXL)) Marshal.ReleaseComObject(oXL);
         }
 
         private void subirDato(string rfc, string nombre, string situacion)

@@ -22,5 +22,14 @@ namespace Herramientas.Properties {
                 return ((string)(this["Herramientas_mx_gob_sat_facturaelectronica_consultaqr_ConsultaCFDIService"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://omawww.sat.gob.mx/cifras_sat/Documents/Listado_Completo_69-B.csv")]
+        public string ListaEFOs {
+            get {
+                return ((string)(this["ListaEFOs"]));
+            }
+        }
     }
 }
