@@ -192,7 +192,7 @@ namespace Tests
             {
                 string contenido = System.Text.Encoding.GetEncoding(28591).GetString(lector.GetPageContent(pagina));
                 foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(contenido, @"\(((?:\\.|[^\\)])*)\)"))
-                    texto.Append(m.Groups[1].Value);
+                    texto.Append(System.Text.RegularExpressions.Regex.Replace(m.Groups[1].Value, @"\\([()\\])", "$1"));
                 texto.Append('\n');
             }
             lector.Close();

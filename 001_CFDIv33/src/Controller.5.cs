@@ -9,7 +9,7 @@ using CFDI_v33;
 
 namespace CFDI_v33
 {
-    public class Controller
+    public partial class Controller
     {
         /// <summary>
         /// Loads one stamped invoice into ds_RecepcionPago. It writes the QR verification image to

@@ -1,4 +1,3 @@
-using CFDI;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using System.Web;

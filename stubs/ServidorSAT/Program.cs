@@ -53,6 +53,8 @@ namespace ServidorSAT
                     Responder(contexto, 200, "text/csv", File.ReadAllBytes(Path.Combine(Registro.Carpeta, "Listado_Completo_69-B.csv")));
                 else if (ruta.Contains("consultacfdiservice"))
                     Soap(contexto, 200, ConsultaQR.Responder(XDocument.Parse(cuerpo)));
+                else if (ruta.Contains("timbrarxml"))
+                    Soap(contexto, 200, Pac.Responder(XDocument.Parse(cuerpo)));
                 else
                     Responder(contexto, 404, "text/plain", Encoding.UTF8.GetBytes("No encontrado"));
             }
