@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Net;
 using CFDI_v33;
-using CFDI_v33.Structuras;
+using static CFDI_v33.Structuras;
 using System.Xml;
 using System.IO;
 using System.Text.RegularExpressions;
