@@ -49,12 +49,24 @@ namespace ServidorSAT
             {
                 string ruta = contexto.Request.Url.AbsolutePath.ToLowerInvariant();
                 string cuerpo = new StreamReader(contexto.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string autorizacion = contexto.Request.Headers["Authorization"];
                 if (ruta.EndsWith(".csv"))
                     Responder(contexto, 200, "text/csv", File.ReadAllBytes(Path.Combine(Registro.Carpeta, "Listado_Completo_69-B.csv")));
                 else if (ruta.Contains("consultacfdiservice"))
                     Soap(contexto, 200, ConsultaQR.Responder(XDocument.Parse(cuerpo)));
                 else if (ruta.Contains("timbrarxml"))
                     Soap(contexto, 200, Pac.Responder(XDocument.Parse(cuerpo)));
+                else if (ruta.Contains("autenticacion"))
+                    Soap(contexto, 200, DescargaMasiva.Autentica());
+                else if (ruta.Contains("solicitadescarga"))
+                    Soap(contexto, 200, DescargaMasiva.Solicita(XDocument.Parse(cuerpo), autorizacion));
+                else if (ruta.Contains("verificasolicitud"))
+                    Soap(contexto, 200, DescargaMasiva.Verifica(XDocument.Parse(cuerpo), autorizacion));
+                else if (ruta.Contains("descargamasiva"))
+                {
+                    XElement[] respuesta = DescargaMasiva.Descarga(XDocument.Parse(cuerpo), autorizacion);
+                    Soap(contexto, 200, respuesta[1], respuesta[0]);
+                }
                 else
                     Responder(contexto, 404, "text/plain", Encoding.UTF8.GetBytes("No encontrado"));
             }
@@ -66,9 +78,10 @@ namespace ServidorSAT
 
         public static readonly XNamespace SoapEnv = "http://schemas.xmlsoap.org/soap/envelope/";
 
-        static void Soap(HttpListenerContext contexto, int estado, XElement cuerpo)
+        static void Soap(HttpListenerContext contexto, int estado, XElement cuerpo, XElement encabezado = null)
         {
-            var sobre = new XElement(SoapEnv + "Envelope", new XAttribute(XNamespace.Xmlns + "s", SoapEnv), new XElement(SoapEnv + "Body", cuerpo));
+            var sobre = new XElement(SoapEnv + "Envelope", new XAttribute(XNamespace.Xmlns + "s", SoapEnv),
+                encabezado == null ? null : new XElement(SoapEnv + "Header", encabezado), new XElement(SoapEnv + "Body", cuerpo));
             Responder(contexto, estado, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(sobre.ToString(SaveOptions.DisableFormatting)));
         }
 
