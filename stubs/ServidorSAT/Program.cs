@@ -17,20 +17,20 @@ namespace ServidorSAT
 
         public static void Main(string[] args)
         {
-            Iniciar(args.Length > 0 ? args[0] : Direccion);
-            Console.WriteLine("Servidor SAT de prueba en " + (args.Length > 0 ? args[0] : Direccion));
+            Iniciar();
+            Console.WriteLine("Servidor SAT de prueba en " + Direccion);
             Thread.Sleep(Timeout.Infinite);
         }
 
         /// <summary>Starts listening once; later calls do nothing.</summary>
-        public static void Iniciar(string prefijo = Direccion)
+        public static void Iniciar()
         {
             lock (typeof(Servidor))
             {
                 if (oyente != null)
                     return;
                 oyente = new HttpListener();
-                oyente.Prefixes.Add(prefijo);
+                oyente.Prefixes.Add(Direccion);
                 oyente.Start();
             }
             new Thread(() =>
@@ -53,19 +53,19 @@ namespace ServidorSAT
                 if (ruta.EndsWith(".csv"))
                     Responder(contexto, 200, "text/csv", File.ReadAllBytes(Path.Combine(Registro.Carpeta, "Listado_Completo_69-B.csv")));
                 else if (ruta.Contains("consultacfdiservice"))
-                    Soap(contexto, 200, ConsultaQR.Responder(XDocument.Parse(cuerpo)));
+                    Soap(contexto, ConsultaQR.Responder(XDocument.Parse(cuerpo)));
                 else if (ruta.Contains("timbrarxml"))
-                    Soap(contexto, 200, Pac.Responder(XDocument.Parse(cuerpo)));
+                    Soap(contexto, Pac.Responder(XDocument.Parse(cuerpo)));
                 else if (ruta.Contains("autenticacion"))
-                    Soap(contexto, 200, DescargaMasiva.Autentica());
+                    Soap(contexto, DescargaMasiva.Autentica());
                 else if (ruta.Contains("solicitadescarga"))
-                    Soap(contexto, 200, DescargaMasiva.Solicita(XDocument.Parse(cuerpo), autorizacion));
+                    Soap(contexto, DescargaMasiva.Solicita(XDocument.Parse(cuerpo), autorizacion));
                 else if (ruta.Contains("verificasolicitud"))
-                    Soap(contexto, 200, DescargaMasiva.Verifica(XDocument.Parse(cuerpo), autorizacion));
+                    Soap(contexto, DescargaMasiva.Verifica(XDocument.Parse(cuerpo), autorizacion));
                 else if (ruta.Contains("descargamasiva"))
                 {
                     XElement[] respuesta = DescargaMasiva.Descarga(XDocument.Parse(cuerpo), autorizacion);
-                    Soap(contexto, 200, respuesta[1], respuesta[0]);
+                    Soap(contexto, respuesta[1], respuesta[0]);
                 }
                 else
                     Responder(contexto, 404, "text/plain", Encoding.UTF8.GetBytes("No encontrado"));
@@ -78,11 +78,11 @@ namespace ServidorSAT
 
         public static readonly XNamespace SoapEnv = "http://schemas.xmlsoap.org/soap/envelope/";
 
-        static void Soap(HttpListenerContext contexto, int estado, XElement cuerpo, XElement encabezado = null)
+        static void Soap(HttpListenerContext contexto, XElement cuerpo, XElement encabezado = null)
         {
             var sobre = new XElement(SoapEnv + "Envelope", new XAttribute(XNamespace.Xmlns + "s", SoapEnv),
                 encabezado == null ? null : new XElement(SoapEnv + "Header", encabezado), new XElement(SoapEnv + "Body", cuerpo));
-            Responder(contexto, estado, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(sobre.ToString(SaveOptions.DisableFormatting)));
+            Responder(contexto, 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(sobre.ToString(SaveOptions.DisableFormatting)));
         }
 
         static void Responder(HttpListenerContext contexto, int estado, string tipo, byte[] datos)
