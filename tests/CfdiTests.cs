@@ -91,6 +91,8 @@ namespace Tests
         [Fact]
         public void FacturaSelladaTimbradaYLeida()
         {
+            conceptos[0].Impuestos_Retenidos_ISR_Base = 100; conceptos[0].Impuestos_Retenidos_ISR_Impuesto = "001";
+            conceptos[0].Impuestos_Retenidos_ISR_TipoFactor = "Tasa"; conceptos[0].Impuestos_Retenidos_ISR_TasaOCuota = 0.10; conceptos[0].Impuestos_Retenidos_ISR_Importe = 10;
             Assert.Equal("OK", controlador.GeneraXML(g, conceptos, traslados, retenciones));
 
             // The seal verifies with the certificate over the original string of the saved XML.
@@ -117,6 +119,7 @@ namespace Tests
             Assert.Equal(116, l.g.Total);
             Assert.Equal("Servicio de prueba", l.conceptos[0].Descripcion);
             Assert.Equal(16, l.traslados[0].Importe);
+            Assert.Equal(10, l.conceptos[0].Impuestos_Retenidos_ISR_Importe);
         }
 
         [Fact]
@@ -138,33 +141,40 @@ namespace Tests
             var concepto = Vacio<Structuras.CFDI_Conceptos>();
             concepto.ClaveProdServ = "84111506"; concepto.Cantidad = 1; concepto.ClaveUnidad = "ACT"; concepto.Descripcion = "Pago";
             var pagos = new Structuras.CFDI_Pagos { Version = "1.0" };
-            var pago = Vacio<Structuras.CFDI_Pago>();
-            pago.IDPago = 1; pago.FechaPago = g.Fecha; pago.FormaDePagoP = "03"; pago.MonedaP = "MXN"; pago.Monto = 116;
-            var documento = Vacio<Structuras.CFDI_PagoDocumentoRelacionado>();
-            documento.IDPago = 1; documento.IdDocumento = "DOC-PAGADO-1"; documento.Serie = "A"; documento.Folio = "1";
-            documento.MonedaDR = "MXN"; documento.MetodoDePagoDR = "PPD"; documento.NumParcialidad = 1; documento.ImpSaldoAnt = 116; documento.ImpPagado = 116;
+            var listaPagos = new Structuras.CFDI_Pago[2];
+            for (int p = 0; p < 2; p++)
+            {
+                listaPagos[p] = Vacio<Structuras.CFDI_Pago>();
+                listaPagos[p].IDPago = p + 1; listaPagos[p].FechaPago = g.Fecha; listaPagos[p].FormaDePagoP = "03"; listaPagos[p].MonedaP = "MXN"; listaPagos[p].Monto = 116 * (2 - p);
+            }
+            var documentos = new Structuras.CFDI_PagoDocumentoRelacionado[3];
+            for (int d = 0; d < 3; d++)
+            {
+                documentos[d] = Vacio<Structuras.CFDI_PagoDocumentoRelacionado>();
+                documentos[d].IDPago = d < 2 ? 1 : 2; documentos[d].IdDocumento = "DOC-PAGADO-" + (d + 1); documentos[d].Serie = "A"; documentos[d].Folio = (d + 1).ToString();
+                documentos[d].MonedaDR = "MXN"; documentos[d].MetodoDePagoDR = "PPD"; documentos[d].NumParcialidad = 1; documentos[d].ImpSaldoAnt = 116; documentos[d].ImpPagado = 116;
+            }
             var conceptosPago = new[] { concepto };
-            var listaPagos = new[] { pago };
-            var documentos = new[] { documento };
 
             Assert.Equal("OK", controlador.GeneraXML_Pago(g, conceptosPago, new Structuras.CFDI_Impuestos_Traslados[0], retenciones, pagos, listaPagos, documentos));
             string timbrado = Path.Combine(carpeta, "pago.xml");
             Assert.Equal("OK", Timbrar(timbrado));
             Leido l = Leer(timbrado);
             Assert.Equal("OK", l.resultado);
-            Assert.Equal(116, l.pago[0].Monto);
-            Assert.Equal("DOC-PAGADO-1", l.documentos[0].IdDocumento);
+            Assert.Equal(new[] { 232.0, 116 }, new[] { l.pago[0].Monto, l.pago[1].Monto });
+            Assert.Equal(new[] { "DOC-PAGADO-1", "DOC-PAGADO-2", "DOC-PAGADO-3" }, new[] { l.documentos[0].IdDocumento, l.documentos[1].IdDocumento, l.documentos[2].IdDocumento });
 
             string reporte = Path.Combine(carpeta, "RecepcionPago.rpt");
             File.Copy(Path.Combine(datos, "RecepcionPago.rpt"), reporte);
             l.g.ArchivoRPT = reporte; l.g.ArchivoLog = g.ArchivoLog; l.g.ArchivoCBB = Path.Combine(carpeta, "qr.png");
-            l.g.VizualizaPDF = "NO"; l.g.ArchivoPDF = Path.Combine(carpeta, "pago.pdf");
-            Assert.Equal("OK", controlador.GeneraPDF_RecepcionPago(l.g, conceptosPago, new Structuras.CFDI_Impuestos_Traslados[0], retenciones, l.pagos, listaPagos, documentos));
+            l.g.VizualizaPDF = "NO"; l.g.ArchivoPDF = Path.Combine(carpeta, "pago.pdf"); l.g.DatosComerciales_rreferencia = "Frente al parque";
+            Assert.Equal("OK", controlador.GeneraPDF_RecepcionPago(l.g, conceptosPago, new Structuras.CFDI_Impuestos_Traslados[0], retenciones, l.pagos, l.pago, l.documentos));
             string texto = Cfdi.TextoPdf(l.g.ArchivoPDF);
             Assert.Contains("FacturaG (1)", texto);
-            Assert.Contains("Pago (1)", texto);
-            Assert.Contains("DocRelacionados (1)", texto);
-            Assert.Contains("DOC-PAGADO-1", texto);
+            Assert.Contains("Pago (3)", texto);
+            Assert.Contains("DocRelacionados (3)", texto);
+            Assert.Contains("DOC-PAGADO-3", texto);
+            Assert.Contains("rreferencia:Frentealparque", texto.Replace("\n", "").Replace(" ", ""));
             Assert.Contains(l.g.DatosTimbrado_UUID, texto.Replace("\n", ""));
 
             l.g.VizualizaPDF = "IMPRESORA"; l.g.ArchivoPDF = "Impresora_de_prueba"; l.g.Copias = 1;
@@ -181,7 +191,7 @@ namespace Tests
             concepto.ClaveProdServ = "84111505"; concepto.Cantidad = 1; concepto.ClaveUnidad = "ACT"; concepto.Descripcion = "Pago de nómina";
             concepto.ValorUnitario = 5000; concepto.Importe = 5000; concepto.Descuento = 500;
             var nomina = Vacio<Structuras.CFDI_Nomina>();
-            nomina.Version = "1.2"; nomina.TipoNomina = "O"; nomina.FechaPago = "2021-01-15"; nomina.FechaInicialPago = "2021-01-01"; nomina.FechaFinalPago = "2021-01-15";
+            nomina.Version = "1.2"; nomina.TipoNomina = "O"; nomina.FechaPago = "2021-01-16"; nomina.FechaInicialPago = "2021-01-01"; nomina.FechaFinalPago = "2021-01-15";
             nomina.NumDiasPagados = 15; nomina.TotalPercepciones = 5000; nomina.TotalDeducciones = 500;
             nomina.Receptor_CURP = "CACX760510MGTSHC04";
             nomina.Receptor_TipoContrato = "01"; nomina.Receptor_TipoRegimen = "02"; nomina.Receptor_NumEmpleado = "15"; nomina.Receptor_PeriodicidadPago = "04"; nomina.Receptor_ClaveEntFed = "NLE";
@@ -206,12 +216,17 @@ namespace Tests
 
             l.g.ArchivoRPT = Path.Combine(datos, "Nomina.rpt"); l.g.ArchivoLog = g.ArchivoLog; l.g.ArchivoCBB = Path.Combine(carpeta, "qr.png");
             l.g.VizualizaPDF = "NO"; l.g.ArchivoPDF = Path.Combine(carpeta, "nomina.pdf");
+            l.g.DatosComerciales_rreferencia = "Frente al parque"; l.nomina.SeparacionIndemnizacion_TotalPagado = 30000;
             Assert.Equal("OK", controlador.GeneraPDF_Nomina(l.g, conceptosNomina, new Structuras.CFDI_Impuestos_Traslados[0], retenciones, l.nomina, deducciones, percepciones, incapacidades));
             string texto = Cfdi.TextoPdf(l.g.ArchivoPDF);
             Assert.Contains("Nomina (1)", texto);
             Assert.Contains("NominaPyD (1)", texto);
             Assert.Contains("ConceptoP: Sueldo", texto);
             Assert.Contains("CACX7605101P8", texto);
+            string plano = texto.Replace("\n", "").Replace(" ", "");
+            Assert.Contains("rreferencia:Frentealparque", plano);
+            Assert.Contains("FechaPago:2021-01-16", plano);
+            Assert.Contains("SeparacionIndemnizacion_TotalPagado:30000", plano);
         }
 
         [Fact]

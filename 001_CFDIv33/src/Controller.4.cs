@@ -432,7 +432,7 @@ namespace CFDI_v33
              dr_FacturaG["rcalle"]        = CFDIg.DatosComerciales_rcalle ;
              dr_FacturaG["rnoExterior"]   = CFDIg.DatosComerciales_rnoExterior ;
              dr_FacturaG["rnoInterior"]   = CFDIg.DatosComerciales_rnoInterior ;
-             dr_FacturaG["rreferencia"]   = CFDIg.DatosComerciales_rnoExterior;
+             dr_FacturaG["rreferencia"]   = CFDIg.DatosComerciales_rreferencia;
              
 
              dr_FacturaG["rcolonia"]      = CFDIg.DatosComerciales_rcolonia ;

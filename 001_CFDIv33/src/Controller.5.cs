@@ -200,7 +200,7 @@ namespace CFDI_v33
             dataRow_FacturaG["rcalle"] = CFDIg.DatosComerciales_rcalle;
             dataRow_FacturaG["rnoExterior"] = CFDIg.DatosComerciales_rnoExterior;
             dataRow_FacturaG["rnoInterior"] = CFDIg.DatosComerciales_rnoInterior;
-            dataRow_FacturaG["rreferencia"] = CFDIg.DatosComerciales_rnoExterior;
+            dataRow_FacturaG["rreferencia"] = CFDIg.DatosComerciales_rreferencia;
             dataRow_FacturaG["rcolonia"] = CFDIg.DatosComerciales_rcolonia;
             dataRow_FacturaG["rlocalidad"] = CFDIg.DatosComerciales_rlocalidad;
             dataRow_FacturaG["rmunicipio"] = CFDIg.DatosComerciales_rmunicipio;
@@ -318,7 +318,7 @@ namespace CFDI_v33
             System.Data.DataRow dataRow_Nomina=ds_Nomina._Nomina.NewRow();
             dataRow_Nomina["Version"] = Nomina.Version;
             dataRow_Nomina["TipoNomina"] = Nomina.TipoNomina;
-            dataRow_Nomina["FechaPago"] = Nomina.FechaFinalPago;
+            dataRow_Nomina["FechaPago"] = Nomina.FechaPago;
             dataRow_Nomina["FechaInicialPago"] = Nomina.FechaInicialPago;
             dataRow_Nomina["FechaFinalPago"] = Nomina.FechaFinalPago;
             dataRow_Nomina["NumDiasPagados"] = Nomina.NumDiasPagados;
@@ -361,7 +361,7 @@ namespace CFDI_v33
             dataRow_Nomina["ubilacionPensionRetiro_MontoDiario"] = Nomina.JubilacionPensionRetiro_MontoDiario;
             dataRow_Nomina["JubilacionPensionRetiro_IngresoAcumulable"] = Nomina.JubilacionPensionRetiro_IngresoAcumulable;
             dataRow_Nomina["JubilacionPensionRetiro_IngresoNoAcumulable"] = Nomina.JubilacionPensionRetiro_IngresoNoAcumulable;
-            dataRow_Nomina["SeparacionIndemnizacion_TotalPagado"] = Nomina.JubilacionPensionRetiro_TotalParcialidad;
+            dataRow_Nomina["SeparacionIndemnizacion_TotalPagado"] = Nomina.SeparacionIndemnizacion_TotalPagado;
             dataRow_Nomina["SeparacionIndemnizacion_NumAñosServicio"] = Nomina.SeparacionIndemnizacion_NumAñosServicio;
             dataRow_Nomina["SeparacionIndemnizacion_UltimoSueldoMensOrd"] = Nomina.SeparacionIndemnizacion_UltimoSueldoMensOrd;
             dataRow_Nomina["SeparacionIndemnizacion_IngresoAcumulable"] = Nomina.SeparacionIndemnizacion_IngresoAcumulable;

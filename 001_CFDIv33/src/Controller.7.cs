@@ -650,7 +650,7 @@ namespace CFDI_v33
                                     // Withholdings use the same layout as transfers. Here "002"
                                     // goes to the withheld IVA fields and "001" to the withheld
                                     // ISR fields.
-                                    if (Name1.Contains("Retenidos"))
+                                    if (Name1.Contains("Retenciones"))
                                     {
                                         XmlNodeList ImpuestosRetenidos = NodosHijosDelConcepto.Item(nHijosDelCpto).ChildNodes.Item(im).ChildNodes;
                                         for (int r = 0; r < ImpuestosRetenidos.Count; r++)
@@ -1445,12 +1445,13 @@ namespace CFDI_v33
                     // Version is the one required attribute here. A pago10:Pagos element without
                     // it ends the read at "Get Pagos 1.1".
                     Pagos.Version = ListapPagos.Item(0).Attributes["Version"].Value.ToString();
+                    int d = 0;
                     for (int i = 0; i < ListapPagos.Item(0).ChildNodes.Count; i++)
                     {
                         Paso = "Get Pagos 1.1 Atributos i = " + i.ToString();
-                        // Stores the payment's position so that related documents read below can
-                        // be matched to it through the same value.
-                        Pago[i].IDPago = i;
+                        // Stores the payment's position, from 1, so that related documents read
+                        // below can be matched to it through the same value.
+                        Pago[i].IDPago = i + 1;
                         try
                         {
                             Pago[i].CtaBeneficiario = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["CtaBeneficiario"].Value.ToString();
@@ -1526,60 +1527,60 @@ namespace CFDI_v33
                         // Every child of a payment is taken as a related document. The attribute
                         // reads below tolerate nodes that lack them.
                         XmlNodeList ListaDocRel = ListapPagos.Item(0).ChildNodes.Item(i).ChildNodes;
-                        for (int j = 0; j < ListaDocRel.Count; j++)
+                        for (int j = 0; j < ListaDocRel.Count; j++, d++)
                         {
                             Paso = "Get Doc Relacionados 1.1  i,J = " + i.ToString().Trim() + "," + j.ToString().Trim();
-                            DocRel[j].IDPago = i;
+                            DocRel[d].IDPago = i + 1;
                             try
                             {
-                                DocRel[j].Folio = ListaDocRel.Item(j).Attributes["Folio"].Value.ToString();
+                                DocRel[d].Folio = ListaDocRel.Item(j).Attributes["Folio"].Value.ToString();
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].Serie = ListaDocRel.Item(j).Attributes["Serie"].Value.ToString();
+                                DocRel[d].Serie = ListaDocRel.Item(j).Attributes["Serie"].Value.ToString();
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].ImpSaldoInsoluto = Convert.ToDouble(ListaDocRel.Item(j).Attributes["ImpSaldoInsoluto"].Value.ToString());
+                                DocRel[d].ImpSaldoInsoluto = Convert.ToDouble(ListaDocRel.Item(j).Attributes["ImpSaldoInsoluto"].Value.ToString());
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].ImpPagado = Convert.ToDouble(ListaDocRel.Item(j).Attributes["ImpPagado"].Value.ToString());
+                                DocRel[d].ImpPagado = Convert.ToDouble(ListaDocRel.Item(j).Attributes["ImpPagado"].Value.ToString());
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].ImpSaldoAnt = Convert.ToDouble(ListaDocRel.Item(j).Attributes["ImpSaldoAnt"].Value.ToString());
+                                DocRel[d].ImpSaldoAnt = Convert.ToDouble(ListaDocRel.Item(j).Attributes["ImpSaldoAnt"].Value.ToString());
                             }
                             catch { }
                             try
                             {
                                 // NumParcialidad is parsed as an integer. Text such as "1.0" fails
                                 // Convert.ToInt32 and leaves 0.
-                                DocRel[j].NumParcialidad = Convert.ToInt32(ListaDocRel.Item(j).Attributes["NumParcialidad"].Value.ToString());
+                                DocRel[d].NumParcialidad = Convert.ToInt32(ListaDocRel.Item(j).Attributes["NumParcialidad"].Value.ToString());
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].MetodoDePagoDR = ListaDocRel.Item(j).Attributes["MetodoDePagoDR"].Value.ToString();
+                                DocRel[d].MetodoDePagoDR = ListaDocRel.Item(j).Attributes["MetodoDePagoDR"].Value.ToString();
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].MonedaDR = ListaDocRel.Item(j).Attributes["MonedaDR"].Value.ToString();
+                                DocRel[d].MonedaDR = ListaDocRel.Item(j).Attributes["MonedaDR"].Value.ToString();
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].IdDocumento = ListaDocRel.Item(j).Attributes["IdDocumento"].Value.ToString();
+                                DocRel[d].IdDocumento = ListaDocRel.Item(j).Attributes["IdDocumento"].Value.ToString();
                             }
                             catch { }
                             try
                             {
-                                DocRel[j].TipoCambioDR = Convert.ToDouble(ListaDocRel.Item(j).Attributes["TipoCambioDR"].Value.ToString());
+                                DocRel[d].TipoCambioDR = Convert.ToDouble(ListaDocRel.Item(j).Attributes["TipoCambioDR"].Value.ToString());
                             }
                             catch { }
                         }

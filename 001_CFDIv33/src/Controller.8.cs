@@ -60,9 +60,9 @@ namespace CFDI_v33
                 System.Xml.XmlNodeList nodeList4 = xdoc.GetElementsByTagName("tfd:TimbreFiscalDigital");
                 String UUID = nodeList4.Item(0).Attributes["UUID"].Value.ToString();
 
-                // Joins the verification address with stamp ID, issuer, receiver, total and seal
-                // as query parameters.
-                String CadQR = QR_Url + "?&id=" + UUID + "&re=" + RFC_E + "&rr=" + RFC_R + "&tt=" + Total + "&fe=" + Sello;
+                // Joins the verification address with stamp ID, issuer, receiver, total and the
+                // seal's last 8 characters as query parameters.
+                String CadQR = QR_Url + "?&id=" + UUID + "&re=" + RFC_E + "&rr=" + RFC_R + "&tt=" + Total + "&fe=" + Sello.Substring(Sello.Length - 8, 8);
 
                 int bgcolor_int;
                 int forecolor_int;
