@@ -58,7 +58,10 @@ namespace Tests
         {
             string carpeta = Comun.CarpetaTemporal();
             string plantilla = Cfdi.Escribir(carpeta, "plantilla.xml", Cfdi.Xml("UUID-P"));
-            Cfdi.Escribir(Path.Combine(carpeta, "sub"), "b.xml", Cfdi.Xml("UUID-B", emisor: "BBB010101BBB", total: "50.00"));
+            // Taxes per concept: the first cfdi:Impuestos is the concept's, without the receipt's totals.
+            Cfdi.Escribir(Path.Combine(carpeta, "sub"), "b.xml", Cfdi.Xml("UUID-B", emisor: "BBB010101BBB", total: "50.00", conceptos:
+                "<cfdi:Concepto ClaveProdServ=\"01010101\" Cantidad=\"1\" ClaveUnidad=\"H87\" Descripcion=\"Con impuestos\" ValorUnitario=\"100.00\" Importe=\"100.00\">" +
+                "<cfdi:Impuestos><cfdi:Traslados><cfdi:Traslado Base=\"100.00\" Impuesto=\"002\" TipoFactor=\"Tasa\" TasaOCuota=\"0.160000\" Importe=\"16.00\" /></cfdi:Traslados></cfdi:Impuestos></cfdi:Concepto>"));
             Cfdi.Escribir(carpeta, "nomina.xml", Cfdi.Xml("UUID-N", tipo: "N"));
             Cfdi.Escribir(carpeta, "danado.xml", "no es xml");
             string salida = Comun.CarpetaTemporal();
@@ -87,6 +90,8 @@ namespace Tests
                 Assert.Equal(new[] { "La ayuda no esta disponible en este equipo" }, Cfdi.Ejecutar(forma, "btnAyuda_Click"));
                 foreach (string formato in new[] { "xls", "csv", "txt" })
                     Assert.Equal(new[] { "Reporte generado satisfactoriamente" }, Cfdi.Ejecutar(forma, "btnGenerar_Click", Path.Combine(salida, "reporte." + formato)));
+                Elegir(forma, "cfdi:Impuestos.TotalImpuestosTrasladados", "btnAgregar_Click");
+                Cfdi.Ejecutar(forma, "btnGenerar_Click", Path.Combine(salida, "impuestos.txt"));
             }
 
             var xls = Cfdi.LeerXls(Path.Combine(salida, "reporte.xls"));
@@ -97,6 +102,7 @@ namespace Tests
             Assert.Contains("\"50.00\",\"BBB010101BBB\"", csv);
             Assert.Equal(3, csv.Length);
             Assert.Contains("116.00\tAAA010101AAA", File.ReadAllLines(Path.Combine(salida, "reporte.txt")));
+            Assert.Contains("50.00\tBBB010101BBB\t16.00", File.ReadAllLines(Path.Combine(salida, "impuestos.txt")));
         }
 
         static string[] Ordenar(Form forma)

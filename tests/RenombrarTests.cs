@@ -30,6 +30,8 @@ namespace Tests
             Assert.Equal(new[] { "AAA010101AAA_UUID-A.pdf", "AAA010101AAA_UUID-A.xml", "BBB010101BBB_UUID-B.xml" }, Renombrar(false, false));
             Assert.Equal(new[] { "AAA010101AAA  F  15  09-04-23.pdf", "AAA010101AAA  F  15  09-04-23.xml", "BBB010101BBB  F  15  09-04-23.xml" }, Renombrar(true, false));
             Assert.Equal(new[] { "AAA010101AAA_15_UUID-A.pdf", "AAA010101AAA_15_UUID-A.xml", "BBB010101BBB_15_UUID-B.xml" }, Renombrar(false, true));
+            // Ticking the second box clears the first: the format chosen last is the one used.
+            Assert.Equal(new[] { "AAA010101AAA_15_UUID-A.pdf", "AAA010101AAA_15_UUID-A.xml", "BBB010101BBB_15_UUID-B.xml" }, Renombrar(true, true));
         }
 
         [Fact]

@@ -51,8 +51,8 @@ namespace Herramientas
             // The text boxes are read-only, so the paths come only from the folder dialogs.
             if (pathOrigen != "" && pathDestino != "")
             {
-                // With neither box checked, the RFC_UUID name is used. If both were checked,
-                // chkFormato would take precedence.
+                // With neither box checked, the RFC_UUID name is used. The boxes clear each
+                // other, so at most one is checked.
                 if (chkFormato.Checked == false && chkFormato2.Checked == false)
                     Ejecutar(pathOrigen, pathDestino);
                 else
@@ -568,6 +568,7 @@ namespace Herramientas
             this.chkFormato2.Text = "Formato: RFC_Folio_UUID\r\nEjemplo: ABCD010101ABC_1234_A00B00C0-A00B-AA0B-A00B-A0B0" +
     "0000C0D0";
             this.chkFormato2.UseVisualStyleBackColor = true;
+            this.chkFormato2.CheckedChanged += new System.EventHandler(this.chkFormato2_CheckedChanged);
             // 
             // label4
             // 
@@ -589,6 +590,7 @@ namespace Herramientas
             this.chkFormato.TabIndex = 49;
             this.chkFormato.Text = "Formato: RFC Folio Fecha\r\nEjemplo: ABCD12345678EFG  12  01-01-2000";
             this.chkFormato.UseVisualStyleBackColor = true;
+            this.chkFormato.CheckedChanged += new System.EventHandler(this.chkFormato_CheckedChanged);
             // 
             // label1
             // 

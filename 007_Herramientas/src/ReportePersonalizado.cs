@@ -193,13 +193,14 @@ namespace Herramientas
         }
 
         /// <summary>
-        /// The attribute of the first element of that name; empty when the receipt has neither.
+        /// The attribute of the first element of that name that has it; empty when none has it.
         /// </summary>
         private string valor(XmlDocument comprobante, string columna)
         {
             int punto = columna.LastIndexOf('.');
-            XmlElement elemento = comprobante.GetElementsByTagName(columna.Substring(0, punto)).Cast<XmlElement>().FirstOrDefault();
-            return elemento == null ? "" : elemento.GetAttribute(columna.Substring(punto + 1));
+            string atributo = columna.Substring(punto + 1);
+            XmlElement elemento = comprobante.GetElementsByTagName(columna.Substring(0, punto)).Cast<XmlElement>().FirstOrDefault(e => e.HasAttribute(atributo));
+            return elemento == null ? "" : elemento.GetAttribute(atributo);
         }
 
         /// <summary>

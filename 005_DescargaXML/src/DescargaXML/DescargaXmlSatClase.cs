@@ -563,8 +563,10 @@ namespace DescargaXML
                                 newFileName = Path.Combine(RutaXML, string.Format("{0}.xml", UUID));
 
                                 // Rows not marked cancelled are downloaded as XML named after the
-                                // UUID, straight into the root folder.
+                                // UUID, straight into the root folder, and read back (InsertXMlBD).
                                 dgg = DownloadFile(ee, newFileName, RutaXML, Dat, p == true ? "Recibido" : "Emitido");
+                                if (dgg.StartsWith("ERROR") == false)
+                                    InsertXMlBD(newFileName, p == true ? "Recibido" : "Emitido");
 
 
 
