@@ -195,13 +195,15 @@ namespace Tests
             nomina.NumDiasPagados = 15; nomina.TotalPercepciones = 5000; nomina.TotalDeducciones = 500;
             nomina.Receptor_CURP = "CACX760510MGTSHC04";
             nomina.Receptor_TipoContrato = "01"; nomina.Receptor_TipoRegimen = "02"; nomina.Receptor_NumEmpleado = "15"; nomina.Receptor_PeriodicidadPago = "04"; nomina.Receptor_ClaveEntFed = "NLE";
-            nomina.Percepciones_TotalSueldos = 5000; nomina.Percepciones_TotalGravado = 5000; nomina.Deducciones_TotalImpuestosRetenidos = 500;
+            nomina.Percepciones_TotalSueldos = 5000; nomina.Percepciones_TotalGravado = 5000; nomina.Deducciones_TotalImpuestosRetenidos = 400; nomina.Deducciones_TotalOtrasDeducciones = 100;
             var percepcion = Vacio<Structuras.CFDI_Nomina_Percepcion>();
             percepcion.TipoPercepcion = "001"; percepcion.Clave = "001"; percepcion.Concepto = "Sueldo"; percepcion.ImporteGravado = 5000;
             var deduccion = Vacio<Structuras.CFDI_Nomina_Deduccion>();
-            deduccion.TipoDeduccion = "002"; deduccion.Clave = "002"; deduccion.Concepto = "ISR"; deduccion.Importe = 500;
+            deduccion.TipoDeduccion = "002"; deduccion.Clave = "002"; deduccion.Concepto = "ISR"; deduccion.Importe = 400;
+            var imss = Vacio<Structuras.CFDI_Nomina_Deduccion>();
+            imss.TipoDeduccion = "001"; imss.Clave = "001"; imss.Concepto = "IMSS"; imss.Importe = 100;
             var conceptosNomina = new[] { concepto };
-            var deducciones = new[] { deduccion };
+            var deducciones = new[] { deduccion, imss };
             var percepciones = new[] { percepcion };
             var incapacidades = new Structuras.CFDI_Nomina_Incapacidades[0];
 
@@ -212,7 +214,7 @@ namespace Tests
             Assert.Equal("OK", l.resultado);
             Assert.Equal(5000, l.nomina.TotalPercepciones);
             Assert.Equal("Sueldo", l.percepciones[0].Concepto);
-            Assert.Equal(500, l.deducciones[0].Importe);
+            Assert.Equal(400, l.deducciones[0].Importe);
 
             l.g.ArchivoRPT = Path.Combine(datos, "Nomina.rpt"); l.g.ArchivoLog = g.ArchivoLog; l.g.ArchivoCBB = Path.Combine(carpeta, "qr.png");
             l.g.VizualizaPDF = "NO"; l.g.ArchivoPDF = Path.Combine(carpeta, "nomina.pdf");
@@ -220,7 +222,8 @@ namespace Tests
             Assert.Equal("OK", controlador.GeneraPDF_Nomina(l.g, conceptosNomina, new Structuras.CFDI_Impuestos_Traslados[0], retenciones, l.nomina, deducciones, percepciones, incapacidades));
             string texto = Cfdi.TextoPdf(l.g.ArchivoPDF);
             Assert.Contains("Nomina (1)", texto);
-            Assert.Contains("NominaPyD (1)", texto);
+            Assert.Contains("NominaPyD (2)", texto);
+            Assert.Contains("ConceptoD: IMSS", texto);
             Assert.Contains("ConceptoP: Sueldo", texto);
             Assert.Contains("CACX7605101P8", texto);
             string plano = texto.Replace("\n", "").Replace(" ", "");

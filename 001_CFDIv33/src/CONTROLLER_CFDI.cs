@@ -104,12 +104,11 @@ namespace CFDI_v33
                 U1.AgregaAtributo("S", "C", ref Documento_XML, ref Nodo_Comprobante, "xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance", "");
 
                 // The local-tax namespace and the second schemaLocation pair are added only when
-                // slot 1 of the retained or transferred local taxes is positive. This must match
+                // a slot of the retained or transferred local taxes is positive. This must match
                 // the condition that builds the Complemento further down. If it does not, the
                 // document declares a namespace with no content, or carries content whose
-                // namespace and schema are undeclared. Amounts in slot 2 alone do not trigger
-                // either one.
-                if (CFDIg.ImpLocales_ImporteRetenido1 + CFDIg.ImpLocales_ImporteTraslado1 > 0)
+                // namespace and schema are undeclared.
+                if (CFDIg.ImpLocales_ImporteRetenido1 + CFDIg.ImpLocales_ImporteTraslado1 + CFDIg.ImpLocales_ImporteRetenido2 + CFDIg.ImpLocales_ImporteTraslado2 > 0)
                 {
                     U1.AgregaAtributo("S", "C", ref Documento_XML, ref Nodo_Comprobante, "xmlns:" + IMPUESTOS_LOCALES_PREFIX, IMPUESTOS_LOCALES_URL, "");
                     U1.AgregaAtributo("S", "C", ref Documento_XML, ref Nodo_Comprobante, "xsi:schemaLocation", URL_Compronbante + " " + URL_Comprobante_xsd + " " + IMPUESTOS_LOCALES_URL + " " + IMPUESTOS_LOCALES_URL_XSD_LOC, "");
@@ -492,7 +491,7 @@ namespace CFDI_v33
                 System.Xml.XmlNode NodoComplemento = null;
                 // The same test as the namespace declaration on the root. Complemento is appended
                 // after Impuestos, so it comes last among the children of Comprobante.
-                if (CFDIg.ImpLocales_ImporteRetenido1 + CFDIg.ImpLocales_ImporteTraslado1 > 0)
+                if (CFDIg.ImpLocales_ImporteRetenido1 + CFDIg.ImpLocales_ImporteTraslado1 + CFDIg.ImpLocales_ImporteRetenido2 + CFDIg.ImpLocales_ImporteTraslado2 > 0)
                 {
                     System.Xml.XmlNode NodoImpuestosLocales = null;
                     System.Xml.XmlNode NodoRetencionesLocales = null;

@@ -290,7 +290,7 @@ namespace CFDI_v33
             qrCodeEncoder.QRCodeForegroundColor = System.Drawing.Color.FromArgb(qrforecolor);
             // The string is encoded as ASCII. Any non-ASCII character in the RFCs or the UUID
             // would be replaced, and the QR code would no longer match the receipt.
-            qrCodeEncoder.Encode(qrString , System.Text.Encoding.ASCII).Save( Destion );
+            using (Bitmap qr = qrCodeEncoder.Encode(qrString , System.Text.Encoding.ASCII)) qr.Save( Destion );
                        
             DataRow dr_FacturaG = ds_Nomina.FacturaG.NewRow();
 
@@ -493,11 +493,11 @@ namespace CFDI_v33
             /// Se asiganana a las variables de tipo datarow como dato BLOB 
             ///*/
            
-            dr_FacturaG["CBBQR"] = l.ImageToByte(Image.FromFile(Destion));
+            using (Image imagen = Image.FromFile(Destion)) dr_FacturaG["CBBQR"] = l.ImageToByte(imagen);
             // Logo 1 is embedded only if its file exists; otherwise the value from
             // DatosComerciales_Logotipo1 set above stays in place. Logotipo2 is never loaded from
             // a file here.
-            if (File.Exists(CFDIg.ArchivoLogo1)) dr_FacturaG["Logotipo1"] = l.ImageToByte(Image.FromFile(CFDIg.ArchivoLogo1));
+            if (File.Exists(CFDIg.ArchivoLogo1)) using (Image logo = Image.FromFile(CFDIg.ArchivoLogo1)) dr_FacturaG["Logotipo1"] = l.ImageToByte(logo);
             
 
 

@@ -83,7 +83,7 @@ namespace CFDI_v33
             // ASCII encoding is enough here because the URL is built only from the RFCs, the UUID,
             // the total and the seal characters. Any non-ASCII character would be replaced during
             // encoding.
-            qRCodeEncoder.Encode(data, System.Text.Encoding.ASCII).Save(Filename);
+            using (System.Drawing.Bitmap qr = qRCodeEncoder.Encode(data, System.Text.Encoding.ASCII)) qr.Save(Filename);
             // ****    COLOCA LA INFO EN FACTURAG        **********
             System.Data.DataRow dataRow_FacturaG = ds_RecepcionPago.FacturaG.NewRow();
             Utileria.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Asigna los Datos al renglon de FacturaG  ");
@@ -242,12 +242,12 @@ namespace CFDI_v33
             dataRow_FacturaG["UsoCFDI"] = CFDIg.Receptor_UsoCFDI;
 
             // This reads back the file written above, so the Save must succeed before this point,
-            // or FromFile throws. The image is loaded through Image.FromFile, which keeps the file
-            // open until the image is disposed.
-            dataRow_FacturaG["CBBQR"] = Utileria.ImageToByte(System.Drawing.Image.FromFile(Filename));
+            // or FromFile throws. Image.FromFile keeps the file open until the image is disposed,
+            // so it is disposed once its bytes are taken.
+            using (System.Drawing.Image imagen = System.Drawing.Image.FromFile(Filename)) dataRow_FacturaG["CBBQR"] = Utileria.ImageToByte(imagen);
             // Logotipo1 keeps the DatosComerciales value unless the logo file exists on disk, in
             // which case the file's bytes replace it.
-            if (File.Exists(CFDIg.ArchivoLogo1)) dataRow_FacturaG["Logotipo1"] = Utileria.ImageToByte(System.Drawing.Image.FromFile(CFDIg.ArchivoLogo1));
+            if (File.Exists(CFDIg.ArchivoLogo1)) using (System.Drawing.Image logo = System.Drawing.Image.FromFile(CFDIg.ArchivoLogo1)) dataRow_FacturaG["Logotipo1"] = Utileria.ImageToByte(logo);
 
             // The header row is added only after every column is set. An exception above leaves
             // FacturaG without a row for this invoice.
@@ -421,7 +421,7 @@ namespace CFDI_v33
             ds_Nomina._Nomina.Rows.Add(dataRow_Nomina);
 
             // Percepciones y deducciones 
-            for (int ici = 0; ici < Percepciones.Length; ici++)
+            for (int ici = 0; ici < Math.Max(Percepciones.Length, Deducciones.Length); ici++)
             {
                 // The flags are reset on each pass, so a decision never carries over to the next
                 // index.
@@ -429,7 +429,7 @@ namespace CFDI_v33
                 int Graba_Deduccion = 0;
                 // Percepcion types 016, 017 and 018 never get a printed earnings column, but the
                 // deduction at the same index can still produce its own row.
-                if ((Percepciones[ici].TipoPercepcion != "016") && (Percepciones[ici].TipoPercepcion != "017") && (Percepciones[ici].TipoPercepcion != "018"))
+                if (ici < Percepciones.Length && (Percepciones[ici].TipoPercepcion != "016") && (Percepciones[ici].TipoPercepcion != "017") && (Percepciones[ici].TipoPercepcion != "018"))
                 {
                     string xp50 = "";
                     // Only the first 11 characters, upper-cased, are compared, so a concept such
@@ -445,8 +445,8 @@ namespace CFDI_v33
                     }
                 }
                 // Percepciones and Deducciones are paired by array position into one NominaPyD
-                // row. The loop runs over Percepciones only, so this bound check keeps a shorter
-                // Deducciones array from throwing.
+                // row. The loop runs over the longer of the two arrays, so these bound checks keep
+                // the shorter one from throwing.
                 if (ici < Deducciones.Length)
                 {
                     // A deduction with a zero amount is not printed.

@@ -91,7 +91,7 @@ namespace CFDI_v33
                 encoder.QRCodeVersion = 0;
                 encoder.QRCodeBackgroundColor = System.Drawing.Color.FromArgb(bgcolor_int);
                 encoder.QRCodeForegroundColor = System.Drawing.Color.FromArgb(forecolor_int);
-                encoder.Encode(CadQR, System.Text.Encoding.ASCII).Save(FileCBBQR);
+                using (System.Drawing.Bitmap qr = encoder.Encode(CadQR, System.Text.Encoding.ASCII)) qr.Save(FileCBBQR);
 
                 return "OK";
             }

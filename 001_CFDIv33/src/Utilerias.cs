@@ -711,9 +711,8 @@ namespace CFDI_v33
             // Saves the image in its own original format; an image without a known raw format may
             // fail to save.
             pImagen.Save(memoria, pImagen.RawFormat);
-            // GetBuffer returns the whole internal buffer, which can be longer than the data
-            // written, so the array may carry trailing zero bytes.
-            resultado = memoria.GetBuffer();
+            // ToArray copies only the bytes written, not the unused capacity of the buffer.
+            resultado = memoria.ToArray();
             memoria.Close();
             
             return resultado;
