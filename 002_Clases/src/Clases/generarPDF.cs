@@ -7,6 +7,7 @@ using iTextSharp.tool.xml;
 using System.Xml;
 using QRCoder;
 using System.Drawing;
+using System.Security;
 
 namespace Clases
 {
@@ -154,19 +155,19 @@ namespace Clases
                                     string valorUnitario = (xmlR["valorUnitario"] == null ? xmlR["ValorUnitario"] : xmlR["valorUnitario"]);
                                     // A missing discount is shown as 0.
                                     string descuento1 = (xmlR["Descuento"] == null ? "0" : xmlR["Descuento"]); ;
-                                    // Attribute values go straight into the HTML rows; the XML
-                                    // reader has already unescaped them.
+                                    // The XML reader has already unescaped the attribute values,
+                                    // so they are escaped again for the XHTML rows.
                                     string importe = (xmlR["importe"] == null ? xmlR["Importe"] : xmlR["importe"]);
 
-                                    conceptos += "<td><span>" + ClaveProdServ + "</span></td>";
-                                    conceptos += "<td><span>" + NoIdentificacion + "</span></td>";
-                                    conceptos += "<td><span>" + cantidad1 + "</span></td>";
-                                    conceptos += "<td><span>" + ClaveUnidad + "</span></td>";
-                                    conceptos += "<td><span>" + unidad + "</span></td>";
-                                    conceptos += "<td><span>" + descripcion + "</span></td>";
-                                    conceptos += "<td><span data-prefix>$</span><span>" + valorUnitario + "</span></td>";
-                                    conceptos += "<td><span data-prefix>$</span><span>" + descuento1 + "</span></td>";
-                                    conceptos += "<td><span data-prefix>$</span><span>" + importe + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(ClaveProdServ) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(NoIdentificacion) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(cantidad1) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(ClaveUnidad) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(unidad) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(descripcion) + "</span></td>";
+                                    conceptos += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(valorUnitario) + "</span></td>";
+                                    conceptos += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(descuento1) + "</span></td>";
+                                    conceptos += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(importe) + "</span></td>";
 
                                     conceptos += "</tr>";
 
@@ -205,15 +206,15 @@ namespace Clases
                                     string MonedaDR = (xmlR["MonedaDR"] == null ? "" : xmlR["MonedaDR"]);
                                     string IdDocumento = (xmlR["IdDocumento"] == null ? "" : xmlR["IdDocumento"]);
 
-                                    doctosRel += "<td><span>" + Serie + "</span></td>";
-                                    doctosRel += "<td><span>" + Folio + "</span></td>";
-                                    doctosRel += "<td><span>" + NumParcialidad + "</span></td>";
-                                    doctosRel += "<td><span data-prefix>$</span><span>" + ImpSaldoAnt + "</span></td>";
-                                    doctosRel += "<td><span data-prefix>$</span><span>" + ImpPagado + "</span></td>";
-                                    doctosRel += "<td><span data-prefix>$</span><span>" + ImpSaldoInsoluto + "</span></td>";
-                                    doctosRel += "<td><span>" + MetodoDePagoDR + "</span></td>";
-                                    doctosRel += "<td><span>" + MonedaDR + "</span></td>";
-                                    doctosRel += "<td><span>" + IdDocumento + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(Serie) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(Folio) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(NumParcialidad) + "</span></td>";
+                                    doctosRel += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(ImpSaldoAnt) + "</span></td>";
+                                    doctosRel += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(ImpPagado) + "</span></td>";
+                                    doctosRel += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(ImpSaldoInsoluto) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(MetodoDePagoDR) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(MonedaDR) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(IdDocumento) + "</span></td>";
                                                                         
                                     doctosRel += "</tr>";
 
@@ -241,20 +242,19 @@ namespace Clases
                 qrPath = Path.Combine(ruta, "img.png");
 
                 //Create image
-                QRCodeGenerator generadorQr1 = new QRCodeGenerator();
-                QRCodeData codigoQr1 = generadorQr1.CreateQrCode(qr_url, QRCodeGenerator.ECCLevel.Q);
-                QRCode codigoQR1 = new QRCode(codigoQr1);
+                using (QRCodeGenerator generadorQr1 = new QRCodeGenerator())
+                using (QRCodeData codigoQr1 = generadorQr1.CreateQrCode(qr_url, QRCodeGenerator.ECCLevel.Q))
+                using (QRCode codigoQR1 = new QRCode(codigoQr1))
                 // 20 pixels per QR module.
-                Bitmap imagenQR1 = codigoQR1.GetGraphic(20);
+                using (Bitmap imagenQR1 = codigoQR1.GetGraphic(20))
+                {
+                    //Save the image
+                    imagenQR1.Save(qrPath, System.Drawing.Imaging.ImageFormat.Png);
+                }
 
-                //Save the image
-                imagenQR1.Save(qrPath, System.Drawing.Imaging.ImageFormat.Png);
 
-
-                // Replaces every ".xml" or ".XML" in the path, including in folder names; with
-                // neither present the output path equals the input and the source would be
-                // overwritten.
-                string SalidaPDF = archivo.Replace(@".xml", @".pdf").Replace(@".XML",@".PDF");
+                // The PDF takes the XML's name with the extension ".pdf", next to it.
+                string SalidaPDF = Path.ChangeExtension(archivo, ".pdf");
 
                 //GENERA PDF DE LA FACTURA
                 var assembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -274,39 +274,39 @@ namespace Clases
                 // tokens that contain "Total" only as a prefix. The QR path is inserted so the
                 // template can load the image from disk.
                 htmlContent = htmlContent.
-                      Replace("VersionValor", version).
-                      Replace("SerieValor", serie).
-                      Replace("FolioValor", folio).
-                      Replace("FechaValor1", fecha1).
-                      Replace("LugarExpedicionValor", lugarExpedicion).
-                      Replace("TipoDeComprobanteValor", tipoDeComprobante).
-                      Replace("RFCEmisorValor", rfc).
-                      Replace("NombreEmisorValor", nombreEmisor).
-                      Replace("RegimenFiscalValor", regimenFiscal).
-                      Replace("RFCReceptorValor", rfcReceptor).
-                      Replace("NombreReceptorValor", nombreReceptor).
-                      Replace("ResidenciaFiscalValor", residenciaFiscal).
-                      Replace("UsoCFDIValor", usoCFDI).
-                      Replace("NumRegIdTribValor", numRegIdTrib).
-                      Replace("MonedaValor", moneda).
-                      Replace("FormaPagoValor", formaPago).
-                      Replace("TipoDeCambioValor", tipoCambio).
-                      Replace("CondicionesDePagoValor", condicionesDePago).
-                      Replace("ClaveConfirmacionValor", clave).
-                      Replace("MetodoDePagoValor", metodoDePago).
-                      Replace("SubTotalValor", subTotal).
-                      Replace("DescuentoValor", String.IsNullOrEmpty(descuento) ? "0" : descuento).
-                      Replace("TotalImpuestosTrasladadosValor", totalImpuestosTrasladados).
-                      Replace("TotalImpuestosRetenidosValor", totalImpuestosRetenidos).
-                      Replace("TotalValor", total).
-                      Replace("TipoRelacionValor", TipoRelacion).
-                      Replace("CFDIRelacionadoValor", CFDIRelacionado).
+                      Replace("VersionValor", SecurityElement.Escape(version)).
+                      Replace("SerieValor", SecurityElement.Escape(serie)).
+                      Replace("FolioValor", SecurityElement.Escape(folio)).
+                      Replace("FechaValor1", SecurityElement.Escape(fecha1)).
+                      Replace("LugarExpedicionValor", SecurityElement.Escape(lugarExpedicion)).
+                      Replace("TipoDeComprobanteValor", SecurityElement.Escape(tipoDeComprobante)).
+                      Replace("RFCEmisorValor", SecurityElement.Escape(rfc)).
+                      Replace("NombreEmisorValor", SecurityElement.Escape(nombreEmisor)).
+                      Replace("RegimenFiscalValor", SecurityElement.Escape(regimenFiscal)).
+                      Replace("RFCReceptorValor", SecurityElement.Escape(rfcReceptor)).
+                      Replace("NombreReceptorValor", SecurityElement.Escape(nombreReceptor)).
+                      Replace("ResidenciaFiscalValor", SecurityElement.Escape(residenciaFiscal)).
+                      Replace("UsoCFDIValor", SecurityElement.Escape(usoCFDI)).
+                      Replace("NumRegIdTribValor", SecurityElement.Escape(numRegIdTrib)).
+                      Replace("MonedaValor", SecurityElement.Escape(moneda)).
+                      Replace("FormaPagoValor", SecurityElement.Escape(formaPago)).
+                      Replace("TipoDeCambioValor", SecurityElement.Escape(tipoCambio)).
+                      Replace("CondicionesDePagoValor", SecurityElement.Escape(condicionesDePago)).
+                      Replace("ClaveConfirmacionValor", SecurityElement.Escape(clave)).
+                      Replace("MetodoDePagoValor", SecurityElement.Escape(metodoDePago)).
+                      Replace("SubTotalValor", SecurityElement.Escape(subTotal)).
+                      Replace("DescuentoValor", SecurityElement.Escape(String.IsNullOrEmpty(descuento) ? "0" : descuento)).
+                      Replace("TotalImpuestosTrasladadosValor", SecurityElement.Escape(totalImpuestosTrasladados)).
+                      Replace("TotalImpuestosRetenidosValor", SecurityElement.Escape(totalImpuestosRetenidos)).
+                      Replace("TotalValor", SecurityElement.Escape(total)).
+                      Replace("TipoRelacionValor", SecurityElement.Escape(TipoRelacion)).
+                      Replace("CFDIRelacionadoValor", SecurityElement.Escape(CFDIRelacionado)).
                       Replace("ImagenQR", qrPath).
-                      Replace("NumeroDeSerieDelCertificadoValor", noCertificadoSAT).
-                      Replace("FechaValor2", fecha2).
-                      Replace("UUIDValor", UUID).
-                      Replace("SelloDigitalValor", selloDigital).
-                      Replace("SelloSATValor", selloSAT).
+                      Replace("NumeroDeSerieDelCertificadoValor", SecurityElement.Escape(noCertificadoSAT)).
+                      Replace("FechaValor2", SecurityElement.Escape(fecha2)).
+                      Replace("UUIDValor", SecurityElement.Escape(UUID)).
+                      Replace("SelloDigitalValor", SecurityElement.Escape(selloDigital)).
+                      Replace("SelloSATValor", SecurityElement.Escape(selloSAT)).
                       Replace("ConceptosValor", conceptos).
                       Replace("DoctosRelValor", doctosRel);
             
@@ -320,8 +320,8 @@ namespace Clases
                     pdfDoc.Open();
                     using (StringReader sr = new StringReader(htmlContent))
                     {
-                        // The XML Worker needs well-formed XHTML, so unescaped characters in the
-                        // inserted values can break parsing.
+                        // The XML Worker needs well-formed XHTML; the inserted values are
+                        // escaped above.
                         XMLWorkerHelper.GetInstance().ParseXHtml(writer, pdfDoc, sr);
                     }
                     pdfDoc.Close();
