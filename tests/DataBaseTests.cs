@@ -29,9 +29,10 @@ namespace Tests
             db.insertarDato(Factura("U1", "ingreso", "2023-04-09", "116.00"));
             db.insertarDato(Factura("U2", "egreso", "2023-05-01", "50.00", "Cancelado"));
             db.insertarDato("U3", "N", "300.00", "AAA010101AAA", "EMISOR", "XAXX010101000", "RECEPTOR", "2023-06-01", "Vigente", "U3.xml", "{}");
+            db.insertarDato(Factura("U4", "pago", "2023-06-02", "0"));
 
             DataTable todas = db.getFacturas();
-            Assert.Equal(3, todas.Rows.Count);
+            Assert.Equal(4, todas.Rows.Count);
             DataRow u1 = todas.Select("UUID = 'U1'").Single();
             Assert.Equal("I", u1["TipoDeComprobante"]);
             Assert.Equal("2023-04-09", u1["Fecha"]);
@@ -41,8 +42,11 @@ namespace Tests
 
             Assert.Equal("U2", db.getNotasDeCredito().Rows.Cast<DataRow>().Single()["UUID"]);
             Assert.Equal("U3", db.getNomina().Rows.Cast<DataRow>().Single()["UUID"]);
+            Assert.Equal("U4", db.getRecepcionDePagos().Rows.Cast<DataRow>().Single()["UUID"]);
+            // The short form dates the row by its stamp day, which a range ending that day takes.
+            Assert.Equal("U3", db.filtroConFecha("N", "2023-06-01", "2023-06-01").Rows.Cast<DataRow>().Single()["UUID"]);
             Assert.Single(db.filtroSinFecha("I").Rows);
-            Assert.Equal(3, db.filtroSinFecha("").Rows.Count);
+            Assert.Equal(4, db.filtroSinFecha("").Rows.Count);
 
             DataTable una = db.getFactura("U1");
             Assert.Equal("U1.xml", una.Rows[0]["Archivo"]);

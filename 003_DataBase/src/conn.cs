@@ -123,9 +123,8 @@ namespace DataBase
         }
 
         /// <summary>
-        /// The time of insertion from datetime('now') fills Fecha, as "yyyy-MM-dd HH:MM:SS" in UTC.
-        /// Against a date-only upper bound such as "2023-05-31", a row written that day compares
-        /// greater, so it falls outside the range.
+        /// Fecha takes the day of FechaTimbrado as yyyy-MM-dd, the form that filtroConFecha compares
+        /// with its bounds.
         /// </summary>
         public void insertarDato(string UUID, string TipoDeComprobante, string Total, string RfcEmisor, string NombreEmisor, string RfcReceptor, string NombreReceptor, string FechaTimbrado, string Status,string Archivo,string json)
         {
@@ -135,7 +134,7 @@ namespace DataBase
 
                 using (var cmd = new SQLiteCommand(con))
                 {
-                    cmd.CommandText = "INSERT INTO Facturas(UUID, TipoDeComprobante, Total, EmisorRfc, EmisorNombre, ReceptorRfc, ReceptorNombre, FechaTimbrado, Status, Archivo, json, Fecha) VALUES(@UUID, @TipoDeComprobante, @Total, @RfcEmisor, @NombreEmisor, @RfcReceptor, @NombreReceptor, @FechaTimbrado, @Status, @Archivo, @json, datetime('now'))";
+                    cmd.CommandText = "INSERT INTO Facturas(UUID, TipoDeComprobante, Total, EmisorRfc, EmisorNombre, ReceptorRfc, ReceptorNombre, FechaTimbrado, Status, Archivo, json, Fecha) VALUES(@UUID, @TipoDeComprobante, @Total, @RfcEmisor, @NombreEmisor, @RfcReceptor, @NombreReceptor, @FechaTimbrado, @Status, @Archivo, @json, date(@FechaTimbrado))";
                     cmd.Parameters.AddWithValue("@UUID", UUID);
                     cmd.Parameters.AddWithValue("@TipoDeComprobante", TipoDeComprobante);
                     cmd.Parameters.AddWithValue("@Total", Total);
@@ -279,10 +278,9 @@ namespace DataBase
             cadena = reemplazar( cmd, cadena, "Fecha", factura.CfdiComprobante.Fecha.ToString("yyyy-MM-dd") );
             cadena = reemplazar( cmd, cadena, "Moneda", factura.CfdiComprobante.Moneda );
             cadena = reemplazar( cmd, cadena, "TipoCambio", factura.CfdiComprobante.TipoCambio );
-            // decimal.ToString() uses the current culture. On a culture with a comma separator,
-            // 1234.5 is stored as "1234,5".
-            cadena = reemplazar( cmd, cadena, "SubTotal", factura.CfdiComprobante.SubTotal.ToString() );
-            cadena = reemplazar( cmd, cadena, "Total", factura.CfdiComprobante.Total.ToString() );
+            // Written with the invariant culture, so 1234.5 is stored as "1234.5" on any culture.
+            cadena = reemplazar( cmd, cadena, "SubTotal", factura.CfdiComprobante.SubTotal.ToString(System.Globalization.CultureInfo.InvariantCulture) );
+            cadena = reemplazar( cmd, cadena, "Total", factura.CfdiComprobante.Total.ToString(System.Globalization.CultureInfo.InvariantCulture) );
             cadena = reemplazar( cmd, cadena, "FormaPago", factura.CfdiComprobante.FormaPago );
             cadena = reemplazar( cmd, cadena, "CondicionesDePago", factura.CfdiComprobante.CondicionesDePago );
             // Only the upper-cased first letter of the voucher type is kept. For example,
@@ -508,7 +506,7 @@ namespace DataBase
 
         public DataTable getRecepcionDePagos()
         {
-            return regresarPorTipo("I");
+            return regresarPorTipo("P");
         }
 
         public DataTable getTraslado()
