@@ -59,15 +59,16 @@ namespace Tests
         }
 
         /// <summary>Runs sat_ws code in a domain that reads the program's own sat_ws.exe.config.</summary>
-        static void EnSatWs(CrossAppDomainDelegate accion)
+        static void EnSatWs(CrossAppDomainDelegate accion, string id = null)
         {
             var dominio = AppDomain.CreateDomain("sat_ws", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "sat_ws.exe.config") });
             try
             {
                 dominio.SetData("token", ServidorSAT.DescargaMasiva.EmitirToken());
                 dominio.SetData("pfx", pfx);
+                dominio.SetData("id", id);
                 dominio.DoCallBack(accion);
-                foreach (string clave in new[] { "CodEstatus", "IdSolicitud" })
+                foreach (string clave in new[] { "CodEstatus", "IdSolicitud", "EstadoSolicitud" })
                     AppDomain.CurrentDomain.SetData(clave, dominio.GetData(clave));
             }
             finally
@@ -93,6 +94,41 @@ namespace Tests
             dynamic respuesta = solicitud.GetType().GetMethod("MakeRequest").Invoke(solicitud, new object[] { 0 });
             AppDomain.CurrentDomain.SetData("CodEstatus", (string)respuesta.CodEstatus);
             AppDomain.CurrentDomain.SetData("IdSolicitud", (string)respuesta.IdSolicitud);
+        }
+
+        static void Verificar(object verificacion)
+        {
+            dynamic respuesta = verificacion.GetType().GetMethod("MakeRequest").Invoke(verificacion, new object[] { (string)AppDomain.CurrentDomain.GetData("pfx"), "12345678a" });
+            AppDomain.CurrentDomain.SetData("CodEstatus", (string)respuesta.CodEstatus);
+            AppDomain.CurrentDomain.SetData("EstadoSolicitud", (int)respuesta.EstadoSolicitud);
+        }
+
+        static void VerificacionSatWs()
+        {
+            Verificar(Crear("Verification", (string)AppDomain.CurrentDomain.GetData("id"), (string)AppDomain.CurrentDomain.GetData("token")));
+        }
+
+        static void VerificacionDescargaPeticiones()
+        {
+            Verificar(Activator.CreateInstance(Assembly.Load("DescargaPeticiones").GetType("DescargaPeticiones.Verification"),
+                (string)AppDomain.CurrentDomain.GetData("id"), (string)AppDomain.CurrentDomain.GetData("token"), "AAA010101AAA"));
+        }
+
+        [Fact]
+        public void LasVerificacionesVanFirmadasYUnaSolicitudRechazadaTermina()
+        {
+            Comun.Servidor();
+            string id = Guid.NewGuid().ToString();
+            ServidorSAT.DescargaMasiva.Solicitudes[id] = new ServidorSAT.DescargaMasiva.Solicitud { Cfdis = new System.Collections.Generic.List<ServidorSAT.Cfdi>() };
+
+            // DescargaPeticiones: one signed poll, which the service accepts (state 1).
+            EnSatWs(VerificacionDescargaPeticiones, id);
+            Assert.Equal("5000", AppDomain.CurrentDomain.GetData("CodEstatus"));
+            Assert.Equal(1, AppDomain.CurrentDomain.GetData("EstadoSolicitud"));
+
+            // sat_ws polls until the request with nothing to download is rejected (state 5).
+            Assert.True(System.Threading.Tasks.Task.Run(() => EnSatWs(VerificacionSatWs, id)).Wait(30000));
+            Assert.Equal(5, AppDomain.CurrentDomain.GetData("EstadoSolicitud"));
         }
 
         [Fact]

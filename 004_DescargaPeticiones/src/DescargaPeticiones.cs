@@ -31,7 +31,7 @@ namespace DescargaPeticiones
         /// para el de solicitud
         /// </summary>
         /// <returns>parametro de requested</returns>
-        public sat_ws.Requester.SignatureType Signature()
+        public sat_ws.Requester.SignatureType Signature(sat_ws.Requester.SolicitudDescargaMasivaTercero solicitud)
         {
             // The PFX file is opened again on every call. A wrong path throws, and a wrong
             // password throws CryptographicException, before any request is sent.
@@ -40,18 +40,16 @@ namespace DescargaPeticiones
 
             Signature.SignedInfo = new sat_ws.Requester.SignedInfoType();
             Signature.SignedInfo.CanonicalizationMethod = new sat_ws.Requester.CanonicalizationMethodType();
-            Signature.SignedInfo.CanonicalizationMethod.Algorithm = "Algorithm";
+            Signature.SignedInfo.CanonicalizationMethod.Algorithm = sat_ws.XmlSignature.Canonicalization;
             Signature.SignedInfo.SignatureMethod = new sat_ws.Requester.SignatureMethodType();
-            Signature.SignedInfo.SignatureMethod.Algorithm = "Algorithm";
+            Signature.SignedInfo.SignatureMethod.Algorithm = sat_ws.XmlSignature.SignatureMethod;
             Signature.SignedInfo.Reference = new sat_ws.Requester.ReferenceType();
             Signature.SignedInfo.Reference.DigestMethod = new sat_ws.Requester.DigestMethodType();
-            Signature.SignedInfo.Reference.DigestMethod.Algorithm = "Algorithm";
-            // GetCertHash gives the certificate's SHA-1 thumbprint as 20 raw bytes. It is not a
-            // digest of the message.
-            Signature.SignedInfo.Reference.DigestValue = certificado.GetCertHash();
-            // This puts the certificate's public key bytes in the signature value. The private key
-            // is never used here.
-            Signature.SignatureValue = certificado.GetPublicKey();
+            Signature.SignedInfo.Reference.DigestMethod.Algorithm = sat_ws.XmlSignature.DigestMethod;
+            // The digest of the request as it is sent, before its signature is set, and the
+            // signature of SignedInfo with the private key.
+            Signature.SignedInfo.Reference.DigestValue = sat_ws.XmlSignature.Digest(solicitud, "solicitud");
+            Signature.SignatureValue = sat_ws.XmlSignature.Sign(certificado, Signature.SignedInfo);
             Signature.KeyInfo = new sat_ws.Requester.KeyInfoType();
             Signature.KeyInfo.X509Data = new sat_ws.Requester.X509DataType();
             Signature.KeyInfo.X509Data.X509IssuerSerial = new sat_ws.Requester.X509IssuerSerialType();
@@ -69,21 +67,21 @@ namespace DescargaPeticiones
         /// para el de verificacion de solicitud
         /// </summary>
         /// <returns>Parametro de signature de la verificacion</returns>
-        public sat_ws.Verifier.SignatureType SignatureV()
+        public sat_ws.Verifier.SignatureType SignatureV(sat_ws.Verifier.VerificaSolicitudDescargaMasivaTercero solicitud)
         {
             X509Certificate2 certificado = new X509Certificate2(this.path, this.password, X509KeyStorageFlags.DefaultKeySet);
 
             sat_ws.Verifier.SignatureType Signature = new sat_ws.Verifier.SignatureType();
             Signature.SignedInfo = new sat_ws.Verifier.SignedInfoType();
             Signature.SignedInfo.CanonicalizationMethod = new sat_ws.Verifier.CanonicalizationMethodType();
-            Signature.SignedInfo.CanonicalizationMethod.Algorithm = "Algorithm";
+            Signature.SignedInfo.CanonicalizationMethod.Algorithm = sat_ws.XmlSignature.Canonicalization;
             Signature.SignedInfo.SignatureMethod = new sat_ws.Verifier.SignatureMethodType();
-            Signature.SignedInfo.SignatureMethod.Algorithm = "Algorithm";
+            Signature.SignedInfo.SignatureMethod.Algorithm = sat_ws.XmlSignature.SignatureMethod;
             Signature.SignedInfo.Reference = new sat_ws.Verifier.ReferenceType();
             Signature.SignedInfo.Reference.DigestMethod = new sat_ws.Verifier.DigestMethodType();
-            Signature.SignedInfo.Reference.DigestMethod.Algorithm = "Algorithm";
-            Signature.SignedInfo.Reference.DigestValue = certificado.GetCertHash();
-            Signature.SignatureValue = certificado.GetPublicKey();
+            Signature.SignedInfo.Reference.DigestMethod.Algorithm = sat_ws.XmlSignature.DigestMethod;
+            Signature.SignedInfo.Reference.DigestValue = sat_ws.XmlSignature.Digest(solicitud, "solicitud");
+            Signature.SignatureValue = sat_ws.XmlSignature.Sign(certificado, Signature.SignedInfo);
             Signature.KeyInfo = new sat_ws.Verifier.KeyInfoType();
             Signature.KeyInfo.X509Data = new sat_ws.Verifier.X509DataType();
             Signature.KeyInfo.X509Data.X509IssuerSerial = new sat_ws.Verifier.X509IssuerSerialType();
@@ -96,21 +94,21 @@ namespace DescargaPeticiones
         /// <summary>
         /// Downloader counterpart of Signature(). The fields and the values filled in are the same.
         /// </summary>
-        public sat_ws.Downloader.SignatureType SignatureD()
+        public sat_ws.Downloader.SignatureType SignatureD(sat_ws.Downloader.PeticionDescargaMasivaTerceros peticion)
         {
             X509Certificate2 certificado = new X509Certificate2(this.path, this.password, X509KeyStorageFlags.DefaultKeySet);
 
             sat_ws.Downloader.SignatureType Signature = new sat_ws.Downloader.SignatureType();
             Signature.SignedInfo = new sat_ws.Downloader.SignedInfoType();
             Signature.SignedInfo.CanonicalizationMethod = new sat_ws.Downloader.CanonicalizationMethodType();
-            Signature.SignedInfo.CanonicalizationMethod.Algorithm = "Algorithm";
+            Signature.SignedInfo.CanonicalizationMethod.Algorithm = sat_ws.XmlSignature.Canonicalization;
             Signature.SignedInfo.SignatureMethod = new sat_ws.Downloader.SignatureMethodType();
-            Signature.SignedInfo.SignatureMethod.Algorithm = "Algorithm";
+            Signature.SignedInfo.SignatureMethod.Algorithm = sat_ws.XmlSignature.SignatureMethod;
             Signature.SignedInfo.Reference = new sat_ws.Downloader.ReferenceType();
             Signature.SignedInfo.Reference.DigestMethod = new sat_ws.Downloader.DigestMethodType();
-            Signature.SignedInfo.Reference.DigestMethod.Algorithm = "Algorithm";
-            Signature.SignedInfo.Reference.DigestValue = certificado.GetCertHash();
-            Signature.SignatureValue = certificado.GetPublicKey();
+            Signature.SignedInfo.Reference.DigestMethod.Algorithm = sat_ws.XmlSignature.DigestMethod;
+            Signature.SignedInfo.Reference.DigestValue = sat_ws.XmlSignature.Digest(peticion, "peticionDescarga");
+            Signature.SignatureValue = sat_ws.XmlSignature.Sign(certificado, Signature.SignedInfo);
             Signature.KeyInfo = new sat_ws.Downloader.KeyInfoType();
             Signature.KeyInfo.X509Data = new sat_ws.Downloader.X509DataType();
             Signature.KeyInfo.X509Data.X509IssuerSerial = new sat_ws.Downloader.X509IssuerSerialType();
@@ -203,7 +201,7 @@ namespace DescargaPeticiones
             // Must be the RFC that made the original request. The certificate passed to
             // MakeRequest should belong to the same taxpayer.
             Request.RfcSolicitante = this.rfc;
-            Request.Signature = new Signer(pfx, contra).SignatureV();
+            Request.Signature = new Signer(pfx, contra).SignatureV(Request);
             return Request;
         }
     }

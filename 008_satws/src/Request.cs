@@ -63,7 +63,7 @@ namespace sat_ws
             request.RfcEmisor = "AAA010101AAA";
             request.RfcSolicitante = "AAA010101AAA";
             request.TipoSolicitud = Requester.TipoDescargaMasivaTerceros.CFDI;
-            request.Signature = new Signer(this.path, this.password).Signature();
+            request.Signature = new Signer(this.path, this.password).Signature(request);
 
             return request;
         }
@@ -83,7 +83,7 @@ namespace sat_ws
             request.RfcReceptor = "AAA010101AAA";
             request.RfcSolicitante = "AAA010101AAA";
             request.TipoSolicitud = Requester.TipoDescargaMasivaTerceros.CFDI;
-            request.Signature = new Signer(this.path, this.password).Signature();
+            request.Signature = new Signer(this.path, this.password).Signature(request);
 
             return request;
         }

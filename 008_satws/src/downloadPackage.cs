@@ -10,6 +10,7 @@ namespace sat_ws
     /// </summary>
     class DownloadPackage
     {
+        private static Random random = new Random();
         private string[] packages;
         private string token;
 
@@ -65,13 +66,13 @@ namespace sat_ws
 
         private void ProcessFile(Stream package)
         {
-            // Each package is named with the RFC and a random number from 0 to 999999.
-            FileStream file = File.Create("C:\\sat-output\\AAA010101AAA_" + new Random().Next(0, 1000000));
-
-            package.Seek(0, SeekOrigin.Begin);
-            package.CopyTo(file);
-
-            file.Close();
+            // Each package is named with the RFC and a random number from 0 to 999999, from one
+            // generator for the whole run.
+            using (FileStream file = File.Create("C:\\sat-output\\AAA010101AAA_" + random.Next(0, 1000000)))
+            {
+                package.Seek(0, SeekOrigin.Begin);
+                package.CopyTo(file);
+            }
         }
     }
 }

@@ -36,14 +36,15 @@ namespace sat_ws
                 requestMessage.Headers["Authorization"] = "WRAP access_token=\"" + this.token + "\"";
                 OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = requestMessage;
 
-                // Verify the request until its state is 3
+                // Verify the request while it is accepted (1) or in process (2); it ends finished (3),
+                // failed (4), rejected (5) or expired (6), or with no state when the call is refused.
                 do
                 {
                     // Each poll builds a new request, which reloads the certificate and re-signs
                     // it.
                     response = client.VerificaSolicitudDescarga(Request (path, password));
 
-                } while (response.EstadoSolicitud != 3);
+                } while (response.EstadoSolicitud == 1 || response.EstadoSolicitud == 2);
             }
 
             return response;
@@ -55,7 +56,7 @@ namespace sat_ws
             
             request.IdSolicitud = this.id;
             request.RfcSolicitante = "AAA010101AAA";
-            request.Signature = new Signer (path, password).SignatureV();
+            request.Signature = new Signer (path, password).SignatureV(request);
 
             return request;
         }

@@ -1,13 +1,20 @@
 // Stand-in server (see Program.cs): the SAT bulk download services. Autentica issues a token that
-// the other three require in the "Authorization: WRAP access_token" header; a request collects the
-// recorded CFDIs issued or received by an RFC in a date range; verification answers state 3 after
-// some polls, with one package id; download returns that package as a zip of the XML files.
+// the other three require in the "Authorization: WRAP access_token" header; a request and its
+// verification must carry a valid XML signature (exclusive c14n, RSA-SHA1) by the certificate in
+// their KeyInfo; a request collects the recorded CFDIs issued or received by an RFC in a date
+// range; verification answers state 3 after some polls, with one package id, or state 5
+// (rejected, 5004) when the request found nothing; download returns that package as a zip of the
+// XML files.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace ServidorSAT
@@ -16,6 +23,7 @@ namespace ServidorSAT
     {
         static readonly XNamespace autenticacion = "http://DescargaMasivaTerceros.gob.mx";
         static readonly XNamespace sat = "http://DescargaMasivaTerceros.sat.gob.mx";
+        static readonly XNamespace dsig = "http://www.w3.org/2000/09/xmldsig#";
         static readonly ConcurrentDictionary<string, bool> tokens = new ConcurrentDictionary<string, bool>();
 
         public class Solicitud
@@ -42,6 +50,44 @@ namespace ServidorSAT
             return autorizacion != null && autorizacion.StartsWith(prefijo) && tokens.ContainsKey(autorizacion.Substring(prefijo.Length).TrimEnd('"'));
         }
 
+        /// <summary>
+        /// The element's enveloped signature: the SHA-1 digest of the element without it and the
+        /// RSA-SHA1 signature of SignedInfo, both in exclusive canonical form, checked with the
+        /// certificate in KeyInfo.
+        /// </summary>
+        static bool FirmaValida(XElement elemento)
+        {
+            try
+            {
+                XElement firma = elemento.Element(dsig + "Signature"), info = firma.Element(dsig + "SignedInfo"), referencia = info.Element(dsig + "Reference");
+                if ((string)info.Element(dsig + "CanonicalizationMethod").Attribute("Algorithm") != "http://www.w3.org/2001/10/xml-exc-c14n#"
+                    || (string)info.Element(dsig + "SignatureMethod").Attribute("Algorithm") != "http://www.w3.org/2000/09/xmldsig#rsa-sha1"
+                    || (string)referencia.Element(dsig + "DigestMethod").Attribute("Algorithm") != "http://www.w3.org/2000/09/xmldsig#sha1")
+                    return false;
+                var sinFirma = new XElement(elemento);
+                sinFirma.Element(dsig + "Signature").Remove();
+                using (SHA1 sha1 = SHA1.Create())
+                    if (Convert.ToBase64String(sha1.ComputeHash(Canonico(sinFirma))) != (string)referencia.Element(dsig + "DigestValue"))
+                        return false;
+                var certificado = new X509Certificate2(Convert.FromBase64String((string)firma.Descendants(dsig + "X509Certificate").Single()));
+                return certificado.GetRSAPublicKey().VerifyData(Canonico(info), Convert.FromBase64String((string)firma.Element(dsig + "SignatureValue")),
+                    HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        static byte[] Canonico(XElement elemento)
+        {
+            var documento = new XmlDocument();
+            documento.LoadXml(elemento.ToString(SaveOptions.DisableFormatting));
+            var transformacion = new XmlDsigExcC14NTransform();
+            transformacion.LoadInput(documento);
+            return ((MemoryStream)transformacion.GetOutput(typeof(Stream))).ToArray();
+        }
+
         public static XElement Autentica()
         {
             return new XElement(autenticacion + "AutenticaResponse", new XElement(autenticacion + "AutenticaResult", EmitirToken()));
@@ -53,6 +99,8 @@ namespace ServidorSAT
             var resultado = new XElement(sat + "SolicitaDescargaResult");
             if (!TokenValido(autorizacion))
                 resultado.Add(new XAttribute("CodEstatus", "300"), new XAttribute("Mensaje", "Usuario No Válido"));
+            else if (!FirmaValida(solicitud))
+                resultado.Add(new XAttribute("CodEstatus", "302"), new XAttribute("Mensaje", "Sello Mal Formado"));
             else
             {
                 DateTime inicial = (DateTime)solicitud.Attribute("FechaInicial"), final = (DateTime)solicitud.Attribute("FechaFinal");
@@ -68,15 +116,18 @@ namespace ServidorSAT
 
         public static XElement Verifica(XDocument peticion, string autorizacion)
         {
-            string id = (string)peticion.Descendants(sat + "solicitud").Single().Attribute("IdSolicitud");
+            XElement elemento = peticion.Descendants(sat + "solicitud").Single();
+            string id = (string)elemento.Attribute("IdSolicitud");
             var resultado = new XElement(sat + "VerificaSolicitudDescargaResult");
             if (!TokenValido(autorizacion) || !Solicitudes.TryGetValue(id, out Solicitud solicitud))
                 resultado.Add(new XAttribute("CodEstatus", "300"), new XAttribute("Mensaje", "Usuario No Válido"));
+            else if (!FirmaValida(elemento))
+                resultado.Add(new XAttribute("CodEstatus", "302"), new XAttribute("Mensaje", "Sello Mal Formado"));
             else
             {
                 int consulta = ++solicitud.Consultas;
                 bool terminada = consulta >= ConsultasHastaTerminar, vacia = solicitud.Cfdis.Count == 0;
-                resultado.Add(new XAttribute("CodEstatus", "5000"), new XAttribute("EstadoSolicitud", terminada ? 3 : consulta),
+                resultado.Add(new XAttribute("CodEstatus", "5000"), new XAttribute("EstadoSolicitud", terminada ? (vacia ? 5 : 3) : consulta),
                     new XAttribute("CodigoEstadoSolicitud", terminada && vacia ? "5004" : "5000"), new XAttribute("NumeroCFDIs", solicitud.Cfdis.Count),
                     new XAttribute("Mensaje", terminada && vacia ? "No se encontró la información" : "Solicitud Aceptada"));
                 if (terminada && !vacia)
