@@ -36,7 +36,21 @@ namespace Tests
             Assert.Equal("G03", fila["ReceptorUsoCfdi"]);
             Assert.Equal("AAA010101AAA", fila["EmisorRfc"]);
             Assert.False(File.Exists(Path.Combine(carpeta, uuid + ".xml")));
-            Assert.True(File.Exists(Destino("Recepcion de Pago", uuid + ".xml")));
+            Assert.True(File.Exists(Destino("Descargas", uuid + ".xml")));
+
+            // A payment receipt goes to "Recepcion de Pago"; another one under a file name already
+            // there is kept in "Duplicadas", where its row points.
+            string nombre = "pago" + Guid.NewGuid().ToString("N") + ".xml";
+            string[] pagos = { Guid.NewGuid().ToString().ToUpper(), Guid.NewGuid().ToString().ToUpper() };
+            foreach (string pago in pagos)
+            {
+                string origen = Comun.CarpetaTemporal();
+                Cfdi.Escribir(origen, nombre, Cfdi.Xml(pago, tipo: "P"));
+                new Comprobantes().procesaComprobante(RutaWindows(origen, nombre));
+            }
+            Assert.Contains(pagos[0], File.ReadAllText(Destino("Recepcion de Pago", nombre)));
+            Assert.Contains(pagos[1], File.ReadAllText(Destino("Duplicadas", nombre)));
+            Assert.Equal(Destino("Duplicadas", nombre), db.getRecepcionDePagos().Select("UUID = '" + pagos[1] + "'").Single()["Archivo"]);
         }
 
         [Fact]

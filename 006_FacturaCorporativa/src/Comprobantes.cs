@@ -236,6 +236,9 @@ namespace Factura_Corporativa
             switch (TipoDeComprobante.ToLower())
             {
                 case "i":
+                    ruta = descargas;
+                    break;
+                case "p":
                     ruta = recepciondepago;
                     break;
                 case "n":
@@ -254,11 +257,15 @@ namespace Factura_Corporativa
             if (ruta != "")
                 System.IO.Directory.CreateDirectory(ruta);
             // When a file with the same name already exists in the destination, the incoming file
-            // is deleted instead of moved, so only the first copy is kept.
+            // is moved to the duplicates folder instead, where moverA pointed its database row.
             if (!System.IO.File.Exists(ruta + name))
                 System.IO.File.Move(xml, ruta + name);
             else
-                System.IO.File.Delete(xml);
+            {
+                System.IO.Directory.CreateDirectory(duplicadas);
+                System.IO.File.Move(xml, duplicadas + name);
+                return duplicadas + name;
+            }
             return ruta + name;
         }
 
@@ -268,6 +275,9 @@ namespace Factura_Corporativa
             switch (TipoDeComprobante.ToLower())
             {
                 case "i":
+                    ruta = descargas;
+                    break;
+                case "p":
                     ruta = recepciondepago;
                     break;
                 case "n":
@@ -281,6 +291,8 @@ namespace Factura_Corporativa
                     break;
             }
             string name = xml.Split("\\".ToCharArray())[xml.Split("\\".ToCharArray()).Count() - 1].ToString();
+            if (System.IO.File.Exists(ruta + name))
+                ruta = duplicadas;
             return ruta + name;
         }
 
