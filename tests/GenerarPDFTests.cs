@@ -14,15 +14,22 @@ namespace Tests
             string pago = "<pago10:Pagos Version=\"1.0\"><pago10:Pago FechaPago=\"2023-04-09T12:00:00\" FormaDePagoP=\"03\" MonedaP=\"MXN\" Monto=\"116.00\">" +
                 "<pago10:DoctoRelacionado IdDocumento=\"DOC-RELACIONADO-1\" Serie=\"A\" Folio=\"7\" MonedaDR=\"MXN\" MetodoDePagoDR=\"PPD\" NumParcialidad=\"1\" ImpSaldoAnt=\"116.00\" ImpPagado=\"116.00\" ImpSaldoInsoluto=\"0.00\" /></pago10:Pago></pago10:Pagos>";
             string xml = Cfdi.Escribir(carpeta, "factura.xml", Cfdi.Xml(uuid, total: "116.00", complemento: pago));
-            string sub = Cfdi.Escribir(Path.Combine(carpeta, "sub"), "otra.xml", Cfdi.Xml("11111111-2222-3333-4444-555555555555", emisor: "BBB010101BBB"));
-            string existente = Cfdi.Escribir(Path.Combine(carpeta, "sub"), "vieja.xml", Cfdi.Xml("66666666-2222-3333-4444-555555555555"));
+            // A subfolder whose name ends in ".xml"; a name with an ampersand and a description
+            // with markup characters.
+            string concepto = "<cfdi:Concepto ClaveProdServ=\"01010101\" Cantidad=\"1\" ClaveUnidad=\"H87\" Descripcion=\"Tornillo &lt;b&gt;3/4&lt;/b&gt;\" ValorUnitario=\"100.00\" Importe=\"100.00\" />";
+            string sub = Cfdi.Escribir(Path.Combine(carpeta, "respaldo.xml"), "otra.xml", Cfdi.Xml("11111111-2222-3333-4444-555555555555", emisor: "BBB010101BBB", conceptos: concepto)
+                .Replace("EMISOR DE PRUEBA", "PEREZ &amp; ASOCIADOS"));
+            string existente = Cfdi.Escribir(Path.Combine(carpeta, "respaldo.xml"), "vieja.xml", Cfdi.Xml("66666666-2222-3333-4444-555555555555"));
             File.WriteAllText(Path.ChangeExtension(existente, ".pdf"), "previo");
             Cfdi.Escribir(carpeta, "sindescripcion.xml", Cfdi.Xml("77777777-2222-3333-4444-555555555555", conceptos: "<cfdi:Concepto ClaveProdServ=\"01010101\" Cantidad=\"1\" ValorUnitario=\"1\" Importe=\"1\" />"));
 
             using (var forma = new GenerarPDF())
             {
                 Cfdi.Texto(forma, "txtPath", carpeta);
-                Assert.Equal(new[] { "Proceso terminado" }, Cfdi.Ejecutar(forma, "btnProcesar_Click"));
+                var mensajes = Cfdi.Ejecutar(forma, "btnProcesar_Click");
+                Assert.Equal(2, mensajes.Count);
+                Assert.StartsWith("Hubo un error al intentar generar el PDF de " + Path.Combine(carpeta, "sindescripcion.xml") + ". Error: ", mensajes[0]);
+                Assert.Equal("Proceso terminado", mensajes[1]);
             }
 
             string texto = Cfdi.TextoPdf(Path.ChangeExtension(xml, ".pdf"));
@@ -32,7 +39,10 @@ namespace Tests
             Assert.Contains(uuid, texto);
             Assert.Contains("Producto", texto);
             Assert.Contains("DOC-RELACIONADO-1", texto);
-            Assert.Contains("BBB010101BBB", Cfdi.TextoPdf(Path.ChangeExtension(sub, ".pdf")));
+            string textoSub = Cfdi.TextoPdf(Path.ChangeExtension(sub, ".pdf"));
+            Assert.Contains("BBB010101BBB", textoSub);
+            Assert.Contains("PEREZ & ASOCIADOS", textoSub);
+            Assert.Contains("<b>3/4</b>", textoSub);
             Assert.Equal("previo", File.ReadAllText(Path.ChangeExtension(existente, ".pdf")));
             Assert.False(File.Exists(Path.Combine(carpeta, "sindescripcion.pdf")));
         }

@@ -9,8 +9,8 @@ namespace Tests
 {
     public class HerramientasFormaTests
     {
-        // The hub's own path: the program's folder followed by Configuracion\Lista_EFOs.csv.
-        static readonly string lista = AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\Lista_EFOs.csv";
+        // The hub's own path: the program's folder followed by Configuracion\Lista_EFOs.txt.
+        static readonly string lista = AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\Lista_EFOs.txt";
 
         static void Actualizar()
         {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -61,11 +62,8 @@ namespace Herramientas
                     // both loops.
                     foreach(var fl in Directory.EnumerateFiles(subdirectorys[i], "*.xml"))
                     {
-                        // Only an all-lowercase or all-uppercase extension is swapped. For
-                        // example, a.Xml keeps its name, File.Exists then finds the XML itself,
-                        // and the file is skipped. Replace also acts on every match in the full
-                        // path, not just the extension.
-                        string fileName = fl.Replace(".xml", ".pdf").Replace(".XML", ".PDF");
+                        // The PDF takes the XML's name with the extension ".pdf", next to it.
+                        string fileName = Path.ChangeExtension(fl, ".pdf");
 
                         if(File.Exists(fileName) == false)
                             this.crearPDF(fl);
@@ -74,7 +72,7 @@ namespace Herramientas
                 
                 foreach(var fl in Directory.EnumerateFiles(directorio, "*.xml"))
                 {
-                    string fileName = fl.Replace(".xml", ".pdf").Replace(".XML", ".PDF");
+                    string fileName = Path.ChangeExtension(fl, ".pdf");
 
                     if(File.Exists(fileName) == false)
                         this.crearPDF(fl);
@@ -91,8 +89,8 @@ namespace Herramientas
         }
 
         /// <summary>
-        /// Builds the PDF beside the XML. Any exception ends this file only: nothing is reported,
-        /// no PDF is written, and the file is tried again on the next run because its PDF is still
+        /// Builds the PDF beside the XML. Any exception ends this file only: it is reported, no PDF
+        /// is written, and the file is tried again on the next run because its PDF is still
         /// missing.
         /// </summary>
         private void crearPDF(string archivo)
@@ -109,7 +107,7 @@ namespace Herramientas
                                     
                 // This name must be derived exactly as in the existence checks in
                 // btnProcesar_Click, or files would be regenerated or skipped wrongly.
-                string nombreArchivoPDF = archivo.Replace(".xml", ".pdf").Replace(".XML", ".PDF");
+                string nombreArchivoPDF = Path.ChangeExtension(archivo, ".pdf");
 
                 using(XmlReader xmlFactura = XmlReader.Create(archivo))
                 {
@@ -188,15 +186,15 @@ namespace Herramientas
                                     string xmlDescuento = (xmlFactura["Descuento"] == null ? "0" : xmlFactura["Descuento"]);
                                     string importe = (xmlFactura["importe"] == null ? xmlFactura["Importe"] : xmlFactura["importe"]);
 
-                                    conceptos += "<td><span>" + cveProd + "</span></td>";
-                                    conceptos += "<td><span>" + noIdentificacion + "</span></td>";
-                                    conceptos += "<td><span>" + cantidad + "</span></td>";
-                                    conceptos += "<td><span>" + cveUnidad + "</span></td>";
-                                    conceptos += "<td><span>" + unidad + "</span></td>";
-                                    conceptos += "<td><span>" + descripcion + "</span></td>";
-                                    conceptos += "<td><span data-prefix>$</span><span>" + valorUnitario + "</span></td>";
-                                    conceptos += "<td><span data-prefix>$</span><span>" + xmlDescuento + "</span></td>";
-                                    conceptos += "<td><span data-prefix>$</span><span>" + importe + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(cveProd) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(noIdentificacion) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(cantidad) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(cveUnidad) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(unidad) + "</span></td>";
+                                    conceptos += "<td><span>" + SecurityElement.Escape(descripcion) + "</span></td>";
+                                    conceptos += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(valorUnitario) + "</span></td>";
+                                    conceptos += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(xmlDescuento) + "</span></td>";
+                                    conceptos += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(importe) + "</span></td>";
                                     conceptos += "</tr>";
                                     break;
                                 // Every cfdi:Impuestos overwrites both totals, so the last one in
@@ -225,15 +223,15 @@ namespace Herramientas
                                     string S_UUID_CFDIRelacionado = (xmlFactura["IdDocumento"] == null ? "" : xmlFactura["IdDocumento"]);
 
                                     doctosRel += "<tr>";
-                                    doctosRel += "<td><span>" + S_Serie + "</span></td>";
-                                    doctosRel += "<td><span>" + S_Folio + "</span></td>";
-                                    doctosRel += "<td><span>" + S_NumeroParcialidad + "</span></td>";
-                                    doctosRel += "<td><span data-prefix>$</span><span>" + S_ImporteSaldoAnt + "</span></td>";
-                                    doctosRel += "<td><span data-prefix>$</span><span>" + S_ImportePagado + "</span></td>";
-                                    doctosRel += "<td><span data-prefix>$</span><span>" + S_ImporteSaldoInsoluto + "</span></td>";
-                                    doctosRel += "<td><span>" + S_MetodoPago + "</span></td>";
-                                    doctosRel += "<td><span>" + S_Moneda + "</span></td>";
-                                    doctosRel += "<td><span>" + S_UUID_CFDIRelacionado + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(S_Serie) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(S_Folio) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(S_NumeroParcialidad) + "</span></td>";
+                                    doctosRel += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(S_ImporteSaldoAnt) + "</span></td>";
+                                    doctosRel += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(S_ImportePagado) + "</span></td>";
+                                    doctosRel += "<td><span data-prefix>$</span><span>" + SecurityElement.Escape(S_ImporteSaldoInsoluto) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(S_MetodoPago) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(S_Moneda) + "</span></td>";
+                                    doctosRel += "<td><span>" + SecurityElement.Escape(S_UUID_CFDIRelacionado) + "</span></td>";
                                     doctosRel += "</tr>";
                                     break;
                             }
@@ -250,14 +248,16 @@ namespace Herramientas
                 // has been written and is deleted only afterwards.
                 ImagenQr = Path.Combine(txtPath.Text.Trim(), "img.png");
 
-                QRCodeGenerator qrGenerator = new QRCodeGenerator();
+                using(QRCodeGenerator qrGenerator = new QRCodeGenerator())
                 // Level Q lets the symbol be read with roughly a quarter of it damaged.
-                QRCodeData qrCodeData = qrGenerator.CreateQrCode(cb, QRCodeGenerator.ECCLevel.Q);
-                QRCode qrCode = new QRCode(qrCodeData);
+                using(QRCodeData qrCodeData = qrGenerator.CreateQrCode(cb, QRCodeGenerator.ECCLevel.Q))
+                using(QRCode qrCode = new QRCode(qrCodeData))
                 // 20 pixels per module, so a 29-module symbol is 580 px wide before the quiet-zone
                 // border.
-                Bitmap qrCodeImage = qrCode.GetGraphic(20);
-                qrCodeImage.Save(ImagenQr, System.Drawing.Imaging.ImageFormat.Png);
+                using(Bitmap qrCodeImage = qrCode.GetGraphic(20))
+                {
+                    qrCodeImage.Save(ImagenQr, System.Drawing.Imaging.ImageFormat.Png);
+                }
                 
                 Assembly currentAssembly = Assembly.GetExecutingAssembly();
                 // The name is the default namespace plus folder plus file name and must match the
@@ -277,41 +277,41 @@ namespace Herramientas
                 // Order matters here. TotalValor is a substring of SubTotalValor and of both
                 // TotalImpuestos placeholders, so those must be replaced first or their text would
                 // be broken. A null value removes its placeholder, so a missing attribute prints
-                // as blank.
-                valor = valor.Replace("VersionValor", version);
-                valor = valor.Replace("SerieValor", serie);
-                valor = valor.Replace("FolioValor", folio);
-                valor = valor.Replace("FechaValor1", fecha);
-                valor = valor.Replace("LugarExpedicionValor", lugarExpedicion);
-                valor = valor.Replace("TipoDeComprobanteValor", tipoComprobante);
+                // as blank. The values are escaped for the XHTML, as are the rows above.
+                valor = valor.Replace("VersionValor", SecurityElement.Escape(version));
+                valor = valor.Replace("SerieValor", SecurityElement.Escape(serie));
+                valor = valor.Replace("FolioValor", SecurityElement.Escape(folio));
+                valor = valor.Replace("FechaValor1", SecurityElement.Escape(fecha));
+                valor = valor.Replace("LugarExpedicionValor", SecurityElement.Escape(lugarExpedicion));
+                valor = valor.Replace("TipoDeComprobanteValor", SecurityElement.Escape(tipoComprobante));
                 valor = valor.Replace("ImagenLogotipo", logoTipo);
-                valor = valor.Replace("RFCEmisorValor", rfcEmisor);
-                valor = valor.Replace("NombreEmisorValor", nombreEmisor);
-                valor = valor.Replace("RegimenFiscalValor", regimenFiscal);
-                valor = valor.Replace("RFCReceptorValor", rfcReceptor);
-                valor = valor.Replace("NombreReceptorValor", nombreReceptor);
-                valor = valor.Replace("ResidenciaFiscalValor", residenciaFiscal);
-                valor = valor.Replace("UsoCFDIValor", usoCFDI);
-                valor = valor.Replace("NumRegIdTribValor", numeroRegIdTrib);
-                valor = valor.Replace("MonedaValor", moneda);
-                valor = valor.Replace("FormaPagoValor", formaPago);
-                valor = valor.Replace("TipoDeCambioValor", tipoCambio);
-                valor = valor.Replace("CondicionesDePagoValor", condicionesDePago);
-                valor = valor.Replace("ClaveConfirmacionValor", confirmacion);
-                valor = valor.Replace("MetodoDePagoValor", metodoPago);
-                valor = valor.Replace("SubTotalValor", subTotal);
-                valor = valor.Replace("DescuentoValor", (String.IsNullOrEmpty(descuento) ? "0" : descuento));
-                valor = valor.Replace("TotalImpuestosTrasladadosValor", iva);
-                valor = valor.Replace("TotalImpuestosRetenidosValor", ieps);
-                valor = valor.Replace("TotalValor", total);
-                valor = valor.Replace("CFDIRelacionadoValor", cfdiRelacionado);
-                valor = valor.Replace("TipoRelacionValor", tipoRelacion);
+                valor = valor.Replace("RFCEmisorValor", SecurityElement.Escape(rfcEmisor));
+                valor = valor.Replace("NombreEmisorValor", SecurityElement.Escape(nombreEmisor));
+                valor = valor.Replace("RegimenFiscalValor", SecurityElement.Escape(regimenFiscal));
+                valor = valor.Replace("RFCReceptorValor", SecurityElement.Escape(rfcReceptor));
+                valor = valor.Replace("NombreReceptorValor", SecurityElement.Escape(nombreReceptor));
+                valor = valor.Replace("ResidenciaFiscalValor", SecurityElement.Escape(residenciaFiscal));
+                valor = valor.Replace("UsoCFDIValor", SecurityElement.Escape(usoCFDI));
+                valor = valor.Replace("NumRegIdTribValor", SecurityElement.Escape(numeroRegIdTrib));
+                valor = valor.Replace("MonedaValor", SecurityElement.Escape(moneda));
+                valor = valor.Replace("FormaPagoValor", SecurityElement.Escape(formaPago));
+                valor = valor.Replace("TipoDeCambioValor", SecurityElement.Escape(tipoCambio));
+                valor = valor.Replace("CondicionesDePagoValor", SecurityElement.Escape(condicionesDePago));
+                valor = valor.Replace("ClaveConfirmacionValor", SecurityElement.Escape(confirmacion));
+                valor = valor.Replace("MetodoDePagoValor", SecurityElement.Escape(metodoPago));
+                valor = valor.Replace("SubTotalValor", SecurityElement.Escape(subTotal));
+                valor = valor.Replace("DescuentoValor", SecurityElement.Escape((String.IsNullOrEmpty(descuento) ? "0" : descuento)));
+                valor = valor.Replace("TotalImpuestosTrasladadosValor", SecurityElement.Escape(iva));
+                valor = valor.Replace("TotalImpuestosRetenidosValor", SecurityElement.Escape(ieps));
+                valor = valor.Replace("TotalValor", SecurityElement.Escape(total));
+                valor = valor.Replace("CFDIRelacionadoValor", SecurityElement.Escape(cfdiRelacionado));
+                valor = valor.Replace("TipoRelacionValor", SecurityElement.Escape(tipoRelacion));
                 valor = valor.Replace("ImagenQR", ImagenQr);
-                valor = valor.Replace("NumeroDeSerieDelCertificadoValor", numeroSerieCertificado);
-                valor = valor.Replace("FechaValor2", fechaTimbre);
-                valor = valor.Replace("UUIDValor", UUID);
-                valor = valor.Replace("SelloDigitalValor", selloDigital);
-                valor = valor.Replace("SelloSATValor", selloSAT);
+                valor = valor.Replace("NumeroDeSerieDelCertificadoValor", SecurityElement.Escape(numeroSerieCertificado));
+                valor = valor.Replace("FechaValor2", SecurityElement.Escape(fechaTimbre));
+                valor = valor.Replace("UUIDValor", SecurityElement.Escape(UUID));
+                valor = valor.Replace("SelloDigitalValor", SecurityElement.Escape(selloDigital));
+                valor = valor.Replace("SelloSATValor", SecurityElement.Escape(selloSAT));
                 // The concept and payment rows go in last, so placeholder-like text inside a
                 // description is never touched by the earlier replacements.
                 valor = valor.Replace("ConceptosValor", conceptos);
@@ -353,9 +353,9 @@ namespace Herramientas
             }
             catch(Exception ee)
             {
-                // The message is captured but not shown, so the batch continues silently with the
-                // next file.
+                // The error is shown for this file, and the batch continues with the next one.
                 string msg = ee.Message;
+                MessageBox.Show("Hubo un error al intentar generar el PDF de " + archivo + ". Error: " + msg);
             }
         }
 

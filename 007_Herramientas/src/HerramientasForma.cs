@@ -28,7 +28,7 @@ namespace Herramientas
         private Button btnOrdenarNuevo;
 
         private static String url = Properties.Settings.Default.ListaEFOs;
-        private static String archivo = AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\Lista_EFOs.csv";
+        private static String archivo = AppDomain.CurrentDomain.BaseDirectory + @"Configuracion\Lista_EFOs.txt";
 
         private Button btnEFOs;
         public BackgroundWorker backgroundWorker1;
@@ -47,6 +47,7 @@ namespace Herramientas
         private void HerramientasForma_Load(object sender, EventArgs e)
         {
             this.lblMensaje.Text = "";
+            this.btnEFOs.Enabled = false;
 
             // RunWorkerAsync throws InvalidOperationException on a busy worker. The worker is
             // restarted only when it is idle; otherwise the form just shows the busy state.
@@ -121,7 +122,6 @@ namespace Herramientas
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            this.btnEFOs.Enabled = false;
             backgroundWorker1.ReportProgress(1);
             try
             {
@@ -176,14 +176,23 @@ namespace Herramientas
 
                 myWebClient.DownloadFile(url, archivo);
 
-                cargarInformacion();
+                try
+                {
+                    cargarInformacion();
+                }
+                catch
+                {
+                    // The list is downloaded and loaded again on the next start.
+                    File.Delete(archivo);
+                    throw;
+                }
             }
         }
 
         /// <summary>
         /// borrarDatos runs before any row is read. If loading throws, the table keeps only the
-        /// rows inserted so far. The CSV stays on disk, so the next reload waits for the five-day
-        /// check.
+        /// rows inserted so far until the next start, which downloads the list again because
+        /// necesitaActualizarse deletes it.
         /// </summary>
         private void cargarInformacion()
         {
@@ -200,8 +209,9 @@ namespace Herramientas
 
             oXL = new Microsoft.Office.Interop.Excel.Application();
 
-            // Opened read-only with a tab delimiter, so each CSV line is read as one string from
-            // column 1 and split on commas below.
+            // Opened read-only as a text file with no delimiter (a .csv file would be split on its
+            // commas instead), so each CSV line is read as one string from column 1 and split on
+            // commas below.
             oWB = oXL.Workbooks.Open(archivo, 0, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
 
             oSheet = (Microsoft.Office.Interop.Excel.Worksheet)oWB.Worksheets[1];
@@ -213,59 +223,64 @@ namespace Herramientas
             // Rows before 4 are header text, not taxpayers.
             int firstRow = 4;
 
-            for (int i = firstRow; i <= lastNonEmptyRow; i++)
+            try
             {
-                string cadena = (string)(oRng.Cells[i, 1] as Microsoft.Office.Interop.Excel.Range).Value;
-
-                // Removing ", " keeps commas inside names from splitting the row. Removing quotes
-                // strips the CSV quoting. Example: 7,"ABC, SA",X,Y becomes 7,ABCSA,X,Y.
-                var columnas = cadena.Replace(", ", "").Replace("\"", "").Split(",".ToCharArray());
-
-                // Rows with fewer than four fields are skipped. So is a row whose first field is
-                // not a number.
-                if (columnas.Count() > 3)
+                for (int i = firstRow; i <= lastNonEmptyRow; i++)
                 {
-                    try
-                    {
-                        contando = Convert.ToInt32(columnas[0]);
-                    }
-                    catch
-                    {
-                        continue;
-                    }
+                    string cadena = (string)(oRng.Cells[i, 1] as Microsoft.Office.Interop.Excel.Range).Value;
 
-                    string rfc = columnas[1];
-                    string nombre = columnas[2];
-                    string situacion = columnas[3];
+                    // Removing ", " keeps commas inside names from splitting the row. Removing quotes
+                    // strips the CSV quoting. Example: 7,"ABC, SA",X,Y becomes 7,ABCSA,X,Y.
+                    var columnas = cadena.Replace(", ", "").Replace("\"", "").Split(",".ToCharArray());
 
-                    try
+                    // Rows with fewer than four fields are skipped. So is a row whose first field is
+                    // not a number.
+                    if (columnas.Count() > 3)
                     {
-                        subirDato(rfc, nombre, situacion);
-                    }
-                    catch (Exception ex)
-                    {
-                        string mensaje = ex.Message;
-
-                        // A row rejected by a unique constraint is skipped. Any other insert error
-                        // is rethrown with only its message and ends the load.
-                        if(!mensaje.ToLower().Contains("unique"))
+                        try
                         {
-                            throw new Exception(mensaje);
+                            contando = Convert.ToInt32(columnas[0]);
+                        }
+                        catch
+                        {
+                            continue;
+                        }
+
+                        string rfc = columnas[1];
+                        string nombre = columnas[2];
+                        string situacion = columnas[3];
+
+                        try
+                        {
+                            subirDato(rfc, nombre, situacion);
+                        }
+                        catch (Exception ex)
+                        {
+                            string mensaje = ex.Message;
+
+                            // A row rejected by a unique constraint is skipped. Any other insert error
+                            // is rethrown with only its message and ends the load.
+                            if(!mensaje.ToLower().Contains("unique"))
+                            {
+                                throw new Exception(mensaje);
+                            }
                         }
                     }
                 }
+
+                backgroundWorker1.ReportProgress(1);
             }
+            finally
+            {
+                // The workbook is closed without saving before Excel quits and the COM references
+                // are released, also when a row fails.
+                oWB.Close(false, null, null);
+                oXL.Quit();
 
-            backgroundWorker1.ReportProgress(1);
-
-            // The workbook is closed without saving before Excel quits and the COM references are
-            // released.
-            oWB.Close(false, null, null);
-            oXL.Quit();
-
-            if (Marshal.IsComObject(oSheet)) Marshal.ReleaseComObject(oSheet);
-            if (Marshal.IsComObject(oWB)) Marshal.ReleaseComObject(oWB);
-            if (Marshal.IsComObject(oXL)) Marshal.ReleaseComObject(oXL);
+                if (Marshal.IsComObject(oSheet)) Marshal.ReleaseComObject(oSheet);
+                if (Marshal.IsComObject(oWB)) Marshal.ReleaseComObject(oWB);
+                if (Marshal.IsComObject(oXL)) Marshal.ReleaseComObject(oXL);
+            }
         }
 
         private void subirDato(string rfc, string nombre, string situacion)

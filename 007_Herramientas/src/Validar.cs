@@ -121,16 +121,17 @@ namespace Herramientas
 
                     Facturas.Add(f);
                 }
-
-                /*Iniciar el proceso de las facturas*/
-                ProcesarFacturas();
             }
             catch (Exception ex)
             {
-                // A failure while listing folders still lets RunWorkerCompleted report whatever
-                // was gathered so far.
+                // A failure while listing folders is shown; the files gathered so far are still
+                // validated and reported.
                 string msgerror = ex.Message;
+                MessageBox.Show("Hubo un error al intentar leer la carpeta, el reporte solo tendra los archivos encontrados. Error: " + msgerror);
             }
+
+            /*Iniciar el proceso de las facturas*/
+            ProcesarFacturas();
         }
 
         /// <summary>

@@ -1,9 +1,13 @@
 // Stand-in for Microsoft.Office.Interop.Excel (Excel is a host program, not on these machines):
 // the members the hub calls. Workbooks.Open reads the text file into cells by the given
-// delimiter, one row per line, as Excel does with a delimited text file.
+// delimiter, one row per line, as Excel does with a delimited text file; a .csv file, as in Excel,
+// is read as comma-separated values whatever the format and delimiter given.
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Microsoft.Office.Interop.Excel
 {
@@ -23,9 +27,11 @@ namespace Microsoft.Office.Interop.Excel
             object AddToMru, object Local, object CorruptLoad)
         {
             Encoding codificacion = Origin is XlPlatform plataforma && plataforma == XlPlatform.xlWindows ? Encoding.GetEncoding(1252) : Encoding.UTF8;
+            bool csv = Path.GetExtension(Filename).Equals(".csv", StringComparison.OrdinalIgnoreCase);
             var filas = new List<string[]>();
             foreach (string linea in File.ReadAllLines(Filename, codificacion))
-                filas.Add(linea.Split(((string)Delimiter)[0]));
+                filas.Add(csv ? Regex.Matches(linea, "(?<=^|,)(\"(?:[^\"]|\"\")*\"|[^,]*)").Cast<Match>().Select(m => m.Value.Trim('"').Replace("\"\"", "\"")).ToArray()
+                              : linea.Split(((string)Delimiter)[0]));
             while (filas.Count > 0 && string.Join("", filas[filas.Count - 1]) == "")
                 filas.RemoveAt(filas.Count - 1);
             return new Workbook(new Worksheet(filas));
