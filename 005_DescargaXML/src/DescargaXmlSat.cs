@@ -11,6 +11,7 @@ using System.Drawing;
 public class DescargaXmlSat
 {
     private int MaximoDeDescargasSAT = 495;
+    private int MinutosDeEsperaSAT = 5;
     private bool SeProcesoWB_SAT = false;
     private string _currentUrl;
     private int Intentos = 0;
@@ -133,15 +134,12 @@ public class DescargaXmlSat
                 }
 
             }
-            // This URL means the credentials were rejected. The form is filled in again and
-            // submitted, this time using the element id "jcaptcha" instead of "UserCaptcha".
+            // This URL means the credentials were rejected. The captcha typed for the first page
+            // no longer holds, so the session ends here and the user logs in again with a new one.
             if(_wbSat.Url == new Uri("https://cfdiau.sat.gob.mx/nidp/app/login?sid=1&sid=1"))
             { 
                  Message("Clave CIEC incorrecta, favor de verificar RFC y Clave.");
-                 _wbSat.Document.GetElementsByTagName("input").GetElementsByName("Ecom_User_ID")[0].SetAttribute("value", gUsuario.Trim().ToUpper());
-                 _wbSat.Document.GetElementsByTagName("input").GetElementsByName("Ecom_Password")[0].SetAttribute("value", gPassword.Trim());
-                _wbSat.Document.GetElementById("jcaptcha").SetAttribute("value", gCaptcha);
-                 _wbSat.Document.GetElementById("submit").InvokeMember("click");
+                 FinishSession();
              }
 
             // _currentUrl is set only at the end of this handler, so the first DocumentCompleted
@@ -220,9 +218,11 @@ public class DescargaXmlSat
                     rdoFecha.InvokeMember("click");
 
                 /* Esperar a que la caja de texto del RFC que se encontraba bloqueada ahora este libre */
+                DateTime limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                 while (true)
                 {
                     Application.DoEvents();
+                    if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                     HtmlElement txtRfcEmisor = _wbSat.Document.GetElementById("DdlAnio");
                     if ((txtRfcEmisor != null) && (txtRfcEmisor.GetAttribute("disabled") != "disabled"))
                     {
@@ -296,16 +296,18 @@ public class DescargaXmlSat
 
                 /* Esperar a que la peticion se procese y se obtengan los resultados */
                 int i2 = 0;
-                // The results wait requires both a hidden progress indicator and more than 100000
-                // passes. If UpdateProgress1 never appears, i2 never advances and the loop never
-                // exits.
+                // The results wait requires both a hidden progress indicator, whatever the case and
+                // spacing of its style text, and more than 100000 passes; it gives up after
+                // MinutosDeEsperaSAT.
+                limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                 while (true)
                 {
                     Application.DoEvents();
+                    if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                     HtmlElement UpdateProgress1 = _wbSat.Document.GetElementById("ctl00_MainContent_UpdateProgress1");
                     if (UpdateProgress1 != null)
                     {
-                        if ((UpdateProgress1.Style == "display: none;") && (i2 > 100000))
+                        if (((UpdateProgress1.Style ?? "").Replace(" ", "").ToLower().Contains("display:none")) && (i2 > 100000))
                         {
                             break;
                         }
@@ -336,9 +338,11 @@ public class DescargaXmlSat
                     rdoFecha.InvokeMember("click");
 
                 /* Esperar a que la caja de texto del RFC que se encontraba bloqueada ahora este libre */
+                DateTime limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                 while (true)
                 {
                     Application.DoEvents();
+                    if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                     HtmlElement txtRfcEmisor = _wbSat.Document.GetElementById("ctl00_MainContent_TxtRfcReceptor");
                     if ((txtRfcEmisor != null) && (txtRfcEmisor.GetAttribute("disabled") != "disabled"))
                     {
@@ -358,11 +362,13 @@ public class DescargaXmlSat
                     BtnFecha.InvokeMember("click");
 
                 /* Esperamos a que el calendario aparezca */
+                limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                 while (true)
                 {
                     Application.DoEvents();
+                    if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                     HtmlElement calendario = _wbSat.Document.GetElementById("datepicker");
-                    if ((calendario != null) && (calendario.Style.Contains("visibility: visible")))
+                    if ((calendario != null) && ((calendario.Style ?? "").Replace(" ", "").ToLower().Contains("visibility:visible")))
                     {
                         break;
                     }
@@ -406,17 +412,18 @@ public class DescargaXmlSat
 
                 /* Como la fecha seleccionada es del dia con que inicia el procesor entonces seleccionamos el dia */
                 IEnumerable<HtmlElement> calendariosDias = ElementsByClass(_wbSat.Document, "dpDayHighlightTD");
-                // ElementsByClass never returns null; if no cell has this class, First throws and
-                // the error is handled by the catch below.
-                if (calendariosDias != null)
+                // ElementsByClass never returns null; with no cell of this class nothing is clicked.
+                if (calendariosDias.Any())
                     calendariosDias.First().InvokeMember("click");
 
                 /* Esperar a que el calendario se oculte */
+                limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                 while (true)
                 {
                     Application.DoEvents();
+                    if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                     HtmlElement calendario = _wbSat.Document.GetElementById("datepicker");
-                    if ((calendario != null) && (!(calendario.Style.Contains("visibility: visible"))))
+                    if ((calendario != null) && (!((calendario.Style ?? "").Replace(" ", "").ToLower().Contains("visibility:visible"))))
                     {
                         break;
                     }
@@ -429,13 +436,15 @@ public class DescargaXmlSat
 
                 /* Esperar a que la peticion se procese y se obtengan los resultados */
                 int i2 = 0;
+                limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                 while (true)
                 {
                     Application.DoEvents();
+                    if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                     HtmlElement UpdateProgress1 = _wbSat.Document.GetElementById("ctl00_MainContent_UpdateProgress1");
                     if (UpdateProgress1 != null)
                     {
-                        if ((UpdateProgress1.Style == "display: none;") && (i2 > 100000))
+                        if (((UpdateProgress1.Style ?? "").Replace(" ", "").ToLower().Contains("display:none")) && (i2 > 100000))
                         {
                             break;
                         }
@@ -559,10 +568,8 @@ public class DescargaXmlSat
                         {
                             Message("ERROR No se puede descargar Longitud del arreglo es de : " + arr.Length.ToString());
                             Message("ERROR No se puede descargar Longitud del arreglo es de : " + arr.Length.ToString());
-                            // Returning here abandons every remaining row in the table, not just
-                            // this one, and leaves the counter below the limit, so the caller
-                            // moves on to the next day.
-                            return;
+                            // This row is skipped; the remaining rows of the table are still read.
+                            continue;
                         }
                         var UUIDFolio               = arr[5 - Corrimiento].Trim();
                         var RFCEmisor               = arr[6 - Corrimiento].Trim();
@@ -594,7 +601,7 @@ public class DescargaXmlSat
                             if (EfectoComprobante != "Cancelado")
                             {
                                 Full_path = System.IO.Path.Combine(Ruta, RFCEmisor + "_" + RFCReceptor + "_" + UUIDFolio + ".xml");
-                                Resultado = DownloadFile(xmlurl, Full_path, Ruta, arr, (EsRecibido) ? "Recibido" : "Emitido");
+                                Resultado = DownloadFile(xmlurl, Full_path, Ruta, arr.Skip(2 - Corrimiento).ToArray(), (EsRecibido) ? "Recibido" : "Emitido");
                                 /* Validar si es la primera vez que se cre el archivo, unicamente si la entrega de archivos es por terceros */
                                 if (_supplierStructure && EsRecibido)
                                 {
@@ -605,7 +612,7 @@ public class DescargaXmlSat
                                         System.IO.Directory.CreateDirectory(Ruta2);
                                     }
                                     Full_path = System.IO.Path.Combine(Ruta2, RFCEmisor + "_" + RFCReceptor + "_" + UUIDFolio + ".xml");
-                                    DownloadFile(xmlurl, Full_path, Ruta2, arr, (EsRecibido) ? "Recibido" : "Emitido");
+                                    DownloadFile(xmlurl, Full_path, Ruta2, arr.Skip(2 - Corrimiento).ToArray(), (EsRecibido) ? "Recibido" : "Emitido");
                                 }
                             }
                             else
@@ -633,7 +640,7 @@ public class DescargaXmlSat
                   
                                 string Full_path2 = System.IO.Path.Combine(Ruta2, RFCEmisor + "_" + RFCReceptor + "_" + UUIDFolio + "_CANCELADO" + ".txt");
                                 /* Valida si se creo el archivo de lo contrailo se crealo desde 0 */
-                                DownloadFileCancelado(arr, Full_path2, Ruta2, (EsRecibido) ? "Recibido" : "Emitido");
+                                DownloadFileCancelado(arr.Skip(2 - Corrimiento).ToArray(), Full_path2, Ruta2, (EsRecibido) ? "Recibido" : "Emitido");
                                 /* Validar si es la primera vez que se cre el archivo, unicamente si la entrega de archivos es por terceros */
                                 if (_supplierStructure && EsRecibido)
                                 {
@@ -645,13 +652,9 @@ public class DescargaXmlSat
                                     }
                                     string Full_path3 = System.IO.Path.Combine(Ruta3, RFCEmisor + "_" + RFCReceptor + "_" + UUIDFolio + "_CANCELADO" + ".txt");
                                     /* Valida si se creo el archivo de lo contrailo se crealo desde 0 */
-                                    DownloadFileCancelado(arr, Full_path3, Ruta3, (EsRecibido) ? "Recibido" : "Emitido");
+                                    DownloadFileCancelado(arr.Skip(2 - Corrimiento).ToArray(), Full_path3, Ruta3, (EsRecibido) ? "Recibido" : "Emitido");
 
                                 }
-                                // A cancelled row passes this increment and the one after the
-                                // block, so it counts twice toward MaximoDeDescargasSAT.
-                                TotArchivosDescargados++;
-
                                 /* Guardar la fecha de la ultima descarga que sea de este dia, esto con la finalidad de que en caso de existir mas descargas apartir del ultimo dia se controle la descarga
                                 * desde la ultima descarga en caso contrario entonces se creara una nueva consulta tomando de referencia el dia de la ultima descarga */
                                 UltimaFechaEmision = FechaXML;                                
@@ -705,9 +708,9 @@ public class DescargaXmlSat
             string Dato11 = Datos[10].Trim();  /* PAC */
             string Dato13 = Datos[12].Trim();  /* Tipo */
             string Dato15 = Datos[14].Trim();  /* Estatus */
-            // The final name is type_emisor_receptor_UUID.xml, built from fixed array indexes no
-            // matter what offset was used in ProcessResult. The file is first downloaded to
-            // fileName and then moved here, replacing any earlier copy.
+            // The final name is type_emisor_receptor_UUID.xml, built from fixed array indexes;
+            // ProcessResult passes the row shifted by its offset so they hold those columns. The
+            // file is first downloaded to fileName and then moved here, replacing any earlier copy.
             string desArchivo = RutaXML + "\\" + Dato13 + "_" + Dato4 + "_" + Dato7 + "_" + Dato5 + ".xml";
 
             /* Si ya existe el archivo lo reemplaza */

@@ -25,6 +25,10 @@ namespace DescargaXML
         /// it means the day may hold more rows and must be queried again.
         /// </summary>
         private int MaximoDeDescargasSAT = 495;
+        /// <summary>
+        /// Longest wait, in minutes, for the portal's page to reach the state a step waits for.
+        /// </summary>
+        private int MinutosDeEsperaSAT = 5;
 
         public DescargaXmlSatClase(TextBox txtLog)
         {
@@ -145,17 +149,15 @@ namespace DescargaXML
 
                 }
 
-                // This URL is the login page shown after rejected credentials. The form is filled
-                // again with the trimmed, upper-cased user and resubmitted.
+                // This URL is the login page shown after rejected credentials. The captcha typed
+                // for the first page no longer holds, so the session ends here and the user logs
+                // in again with a new one.
                 if (_wbSat.Url == new Uri("https://cfdiau.sat.gob.mx/nidp/app/login?sid=1&sid=1"))
                 {
 
                     Message("Clave CIEC incorrecta, favor de verificar RFC y Clave.");
 
-                    _wbSat.Document.GetElementsByTagName("input").GetElementsByName("Ecom_User_ID")[0].SetAttribute("value", gUsuario.Trim().ToUpper());
-                    _wbSat.Document.GetElementsByTagName("input").GetElementsByName("Ecom_Password")[0].SetAttribute("value", gPassword.Trim());
-                    _wbSat.Document.GetElementById("jcaptcha").SetAttribute("value", gCaptcha);
-                    _wbSat.Document.GetElementById("submit").InvokeMember("click");
+                    FinishSession();
                 }
 
                 // DocumentCompleted can fire more than once for the same page. Comparing against
@@ -239,9 +241,11 @@ namespace DescargaXML
                 {
                     var rdoFechas = _wbSat.Document.GetElementById("ctl00_MainContent_RdoFechas");
                     if (rdoFechas != null) rdoFechas.InvokeMember("click");
+                    DateTime limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
                         Application.DoEvents();
+                        if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                         var element = _wbSat.Document.GetElementById("DdlAnio");
                         // Clicking the date-search option enables the year list asynchronously.
                         // This waits with no timeout until it is enabled.
@@ -281,15 +285,18 @@ namespace DescargaXML
                     var searchButton = _wbSat.Document.GetElementById("ctl00_MainContent_BtnBusqueda");
                     if (searchButton != null) searchButton.InvokeMember("click");
                     var asd = 0;
+                    limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
                         Application.DoEvents();
+                        if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                         var updateProgress = _wbSat.Document.GetElementById("ctl00_MainContent_UpdateProgress1");
                         if (updateProgress == null) continue;
                         // Leaving the loop needs both a hidden progress panel and more than 100000
                         // iterations. The minimum spin gives the panel time to appear before its
-                        // hidden state is trusted.
-                        if (updateProgress.Style == "display: none;" && asd > 100000)
+                        // hidden state is trusted. The style text is compared without case or
+                        // spaces, however the browser writes it.
+                        if ((updateProgress.Style ?? "").Replace(" ", "").ToLower().Contains("display:none") && asd > 100000)
                             break;
                         asd++;
                     }
@@ -319,9 +326,11 @@ namespace DescargaXML
                     if (rdoFechas != null) rdoFechas.InvokeMember("click");
 
                     // waits until the document is loaded correctly
+                    DateTime limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
                         Application.DoEvents();
+                        if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                         var element = _wbSat.Document.GetElementById("ctl00_MainContent_TxtRfcReceptor");
                         if (element != null && element.GetAttribute("disabled") != "disabled")
                             break;
@@ -335,11 +344,13 @@ namespace DescargaXML
                     if (ddlYear != null) ddlYear.SetAttribute("value", posibleFechaEmision.ToString("dd/MM/yyyy"));
                     var ddlYear1 = _wbSat.Document.GetElementById("ctl00_MainContent_CldFechaInicial2_BtnFecha2");
                     if (ddlYear1 != null) ddlYear1.InvokeMember("click");
+                    limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
                         Application.DoEvents();
+                        if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                         var element = _wbSat.Document.GetElementById("datepicker");
-                        if (element != null && element.Style.Contains("visibility: visible"))
+                        if (element != null && (element.Style ?? "").Replace(" ", "").ToLower().Contains("visibility:visible"))
                             break;
                     }
 
@@ -368,12 +379,14 @@ namespace DescargaXML
                     var td = ElementsByClass(_wbSat.Document, "dpDayHighlightTD");
                     // Clicking the highlighted day commits the typed date. The loop after it waits
                     // until the picker is hidden again.
-                    if (td != null) td.First().InvokeMember("click");
+                    if (td.Any()) td.First().InvokeMember("click");
+                    limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
                         Application.DoEvents();
+                        if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                         var element = _wbSat.Document.GetElementById("datepicker");
-                        if (element == null || element.Style.Contains("visibility: visible"))
+                        if (element == null || (element.Style ?? "").Replace(" ", "").ToLower().Contains("visibility:visible"))
                             continue;
                         break;
                     }
@@ -381,14 +394,16 @@ namespace DescargaXML
                     if (searchButton != null) searchButton.InvokeMember("click");
 
                     var col = 0;
+                    limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
                         Application.DoEvents();
+                        if (DateTime.Now > limite) throw new Exception("El portal del SAT no respondio a tiempo.");
                         var updateProgress = _wbSat.Document.GetElementById("ctl00_MainContent_UpdateProgress1");
                         if (updateProgress == null) continue;
                         // Same minimum-spin rule as the received query before the result table is
                         // read.
-                        if (updateProgress.Style == "display: none;" && col > 100000)
+                        if ((updateProgress.Style ?? "").Replace(" ", "").ToLower().Contains("display:none") && col > 100000)
                             break;
                         col++;
                     }
@@ -531,9 +546,9 @@ namespace DescargaXML
                             {
                                 Message("ERROR No se puede descargar Longitud del arreglo es de : " + Dat.Length.ToString());
                                 Message("ERROR No se puede descargar Longitud del arreglo es de : " + Dat.Length.ToString());
-                                // An unknown width stops reading the rest of the table, not just
-                                // this row.
-                                break;
+                                // An unknown width skips this row; the rest of the table is
+                                // still read.
+                                continue;
                             }
 
                             var UUID = Dat[5 - IndiceDeCorrecion].Trim();
@@ -604,7 +619,7 @@ namespace DescargaXML
                                 newFileName = Path.Combine(RutaXML, string.Format("{0}_{1}_{2}.txt", RFCEmisor, RFC_R, UUID + "_CANCELADO"));
 
 
-                                DownloadFileCancelado(Dat, newFileName, RutaXML, p == true ? "Recibido" : "Emitido");
+                                DownloadFileCancelado(Dat.Skip(2 - IndiceDeCorrecion).ToArray(), newFileName, RutaXML, p == true ? "Recibido" : "Emitido");
 
 
 
@@ -617,10 +632,9 @@ namespace DescargaXML
                                         System.IO.Directory.CreateDirectory(RutaXML); // lo crea.
                                     }
                                     newFileName = Path.Combine(RutaXML, string.Format("{0}_{1}_{2}.txt", RFCEmisor, RFC_R, UUID + "_CANCELADO"));
-                                    DownloadFileCancelado(Dat, newFileName, RutaXML, p == true ? "Recibido" : "Emitido");
+                                    DownloadFileCancelado(Dat.Skip(2 - IndiceDeCorrecion).ToArray(), newFileName, RutaXML, p == true ? "Recibido" : "Emitido");
                                 }
 
-                                TotArchivosDescargados += 1;
                                 // The last emission time seen becomes the start time of the next
                                 // query for the same day.
                                 UltimaFechaEmision = dtFechaEmision;
