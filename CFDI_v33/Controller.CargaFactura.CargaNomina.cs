@@ -36,19 +36,18 @@ namespace CFDI_v33
             // culture.
             string montoTotal = string.Format("{0:0.00}", CFDIg.Total);
             string folioFiscalUUID = CFDIg.DatosTimbrado_UUID.Trim();
-            // jk holds the seal suffix used as the "fe" value.
-            string jk = "";
+            string ultimos8Sello = "";
             try
             {
                 // Only the last 8 characters of the seal go into the QR "fe" parameter. A seal
                 // shorter than 8 characters, or a null one, throws here and is replaced by the
                 // placeholder text.
-                jk = CFDIg.Sello.Substring(CFDIg.Sello.Length - 8, 8);
+                ultimos8Sello = CFDIg.Sello.Substring(CFDIg.Sello.Length - 8, 8);
             }
-            catch { jk = "NO HAY SELLO"; }
+            catch { ultimos8Sello = "NO HAY SELLO"; }
             // The query string is built in the fixed order id, re, rr, tt, fe. The values are
             // concatenated as they stand, without URL encoding.
-            string data = server + "?&id=" + folioFiscalUUID + "&re=" + epreRFC + "&rr=" + rreRFC + "&tt=" + montoTotal + "&fe=" + jk;
+            string data = server + "?&id=" + folioFiscalUUID + "&re=" + epreRFC + "&rr=" + rreRFC + "&tt=" + montoTotal + "&fe=" + ultimos8Sello;
             Utileria.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Genera el Archivo BMP del Codigo  QR  ");
 
             string Filename = CFDIg.ArchivoCBB;

@@ -34,26 +34,26 @@ namespace CFDI_v33
                         )
         {
             string Posicion = "";
-            Utilerias l = new Utilerias();
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "    Inicia rutina de Genera PAGO PDF en la dll CFDI_v33  ");
+            Utilerias oUtils = new Utilerias();
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "    Inicia rutina de Genera PAGO PDF en la dll CFDI_v33  ");
 
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoCer        " + CFDIg.ArchivoCer);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoKey        " + CFDIg.ArchivoKey);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoCer        " + CFDIg.ArchivoCer);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoKey        " + CFDIg.ArchivoKey);
             // The password is masked in the log, while certificate and key paths are written in
             // full.
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - Contrasena        " + (string.IsNullOrEmpty(CFDIg.Contrasena) ? "" : "********"));
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoXslt       " + CFDIg.ArchivoXslt);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchXmlSinTimbre  " + CFDIg.ArchXmlSinTimbre);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoLog        " + CFDIg.ArchivoLog);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchXmlTmpCO      " + CFDIg.ArchXmlTmpCO);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - RutaArchTmpCO     " + CFDIg.RutaArchTmpCO);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - PACNombre         " + CFDIg.PACNombre);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - VizualizaPDF      " + CFDIg.VizualizaPDF);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoPDF        " + CFDIg.ArchivoPDF);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoCBB        " + CFDIg.ArchivoCBB);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoRPT        " + CFDIg.ArchivoRPT);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoLogo1      " + CFDIg.ArchivoLogo1);
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoLogo2      " + CFDIg.ArchivoLogo2);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - Contrasena        " + (string.IsNullOrEmpty(CFDIg.Contrasena) ? "" : "********"));
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoXslt       " + CFDIg.ArchivoXslt);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchXmlSinTimbre  " + CFDIg.ArchXmlSinTimbre);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoLog        " + CFDIg.ArchivoLog);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchXmlTmpCO      " + CFDIg.ArchXmlTmpCO);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - RutaArchTmpCO     " + CFDIg.RutaArchTmpCO);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - PACNombre         " + CFDIg.PACNombre);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - VizualizaPDF      " + CFDIg.VizualizaPDF);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoPDF        " + CFDIg.ArchivoPDF);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoCBB        " + CFDIg.ArchivoCBB);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoRPT        " + CFDIg.ArchivoRPT);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoLogo1      " + CFDIg.ArchivoLogo1);
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "     - ArchivoLogo2      " + CFDIg.ArchivoLogo2);
 
 
             
@@ -62,15 +62,15 @@ namespace CFDI_v33
                 dsRecepcionPago ds = new dsRecepcionPago();
 
 
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "      Carga Datos generales del CFD CargaFactura  ");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "      Carga Datos generales del CFD CargaFactura  ");
                 // The header and QR code rows must be loaded before the payment complement,
                 // because CargaPago writes into the same dataset.
                 CargaFactura(ref ds, CFDIg, CFDId, Impuestos_Traslados, Impuestos_Retenciones);
                
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "      Carga Datos del complemento de PAGO del CFD CargaPago  ");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "      Carga Datos del complemento de PAGO del CFD CargaPago  ");
                 CargaPago(ref ds, CFDIg, CFDI_Pagos, CFDI_Pago, CFDI_PagoDocumentoRelacionado);
 
-                l.EscribeArchivoLog( CFDIg.ArchivoLog , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  Imprime y Exporta a PDF  ");
+                oUtils.EscribeArchivoLog( CFDIg.ArchivoLog , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  Imprime y Exporta a PDF  ");
                 
 
                 // Posicion records the last step reached, so a failure from the report engine can
@@ -86,14 +86,14 @@ namespace CFDI_v33
                 CrReport.SetDataSource(ds);
                 Posicion = "390";
 
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    CFDIg.VizualizaPDF " + CFDIg.VizualizaPDF.ToString());
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    CFDIg.ArchivoPDF   " + CFDIg.ArchivoPDF.ToString());
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    CFDIg.VizualizaPDF " + CFDIg.VizualizaPDF.ToString());
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    CFDIg.ArchivoPDF   " + CFDIg.ArchivoPDF.ToString());
 
                 // Both "SI" and "NO" export the PDF to disk. Only "SI" later opens the file, and
                 // any other value besides "IMPRESORA" skips output altogether.
                 if (CFDIg.VizualizaPDF == "SI" || CFDIg.VizualizaPDF == "NO" )
             {
-                    l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    EXPORTA A PDF");
+                    oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    EXPORTA A PDF");
                     Posicion = "400";
                     ExportOptions CrExportOptions;
                     DiskFileDestinationOptions CrDiskFileDestinationOptions = new DiskFileDestinationOptions();
@@ -121,8 +121,8 @@ namespace CFDI_v33
                 // The same CFDIg field therefore has two meanings, depending on VizualizaPDF.
                 if (CFDIg.VizualizaPDF == "IMPRESORA")
                 {
-                    l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    ENVIA A LA IMPRESORA " + CFDIg.ArchivoPDF);
-                    l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    NUMERO DE COPIAS " + CFDIg.Copias.ToString());
+                    oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    ENVIA A LA IMPRESORA " + CFDIg.ArchivoPDF);
+                    oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "    NUMERO DE COPIAS " + CFDIg.Copias.ToString());
                     PrintDocument pd = new PrintDocument();
 
                     PrintLayoutSettings CPrintLayoutSettings = new PrintLayoutSettings();
@@ -153,12 +153,12 @@ namespace CFDI_v33
                 // the file to another program.
                 CrReport.Close();
                 Posicion = "500";
-                l.EscribeArchivoLog(CFDIg.ArchivoLog , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  CrReport.Close();  ");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  CrReport.Close();  ");
                 Posicion = "510";
                 if (CFDIg.VizualizaPDF == "SI")
                 {
                     Posicion = "520";
-                    l.EscribeArchivoLog( CFDIg.ArchivoLog , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  TERMINA PDF la representacion Impresa el CFD");
+                    oUtils.EscribeArchivoLog( CFDIg.ArchivoLog , DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  TERMINA PDF la representacion Impresa el CFD");
 
                     // The file is checked after export so that a missing PDF returns a readable
                     // error string, not an exception from Process.Start.
@@ -167,7 +167,7 @@ namespace CFDI_v33
                     if (fi.Exists)
                     {
                         Posicion = "540";
-                        l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  System.Diagnostics.Process.Start(CFDIg.ArchivoPDF);  " + CFDIg.ArchivoPDF);
+                        oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  System.Diagnostics.Process.Start(CFDIg.ArchivoPDF);  " + CFDIg.ArchivoPDF);
                         // This opens the PDF with whatever program the system associates with the
                         // file type, in a separate process. Nothing here waits for it or tracks
                         // it.
@@ -176,7 +176,7 @@ namespace CFDI_v33
                     else
                     {
                         Posicion = "550";
-                        l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR No se encontro el archivo " + CFDIg.ArchivoPDF);
+                        oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR No se encontro el archivo " + CFDIg.ArchivoPDF);
                         // This is the only error path that returns without going through the catch
                         // block, so the log has no Posicion banner for it.
                         return "ERROR No se encontro el archivo " + CFDIg.ArchivoPDF;
@@ -190,12 +190,12 @@ namespace CFDI_v33
             }
             catch (Exception E)
             {
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR GeneraPDF_Pago: (" + Posicion + ") ----------------------------------------");
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR GeneraPDF_Pago: (" + Posicion + ")" + E.Message);
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR GeneraPDF_Pago: (" + Posicion + ") ----------------------------------------");
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  " );
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  ");
-                l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  ");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR GeneraPDF_Pago: (" + Posicion + ") ----------------------------------------");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR GeneraPDF_Pago: (" + Posicion + ")" + E.Message);
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "ERROR GeneraPDF_Pago: (" + Posicion + ") ----------------------------------------");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  " );
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  ");
+                oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  ");
                 // All failures come back as a string starting with "ERROR"; no exception leaves
                 // this method. Callers must check the text, because success is the exact string
                 // "OK".
@@ -219,9 +219,9 @@ namespace CFDI_v33
             )
         {
 
-            Utilerias l = new Utilerias();
+            Utilerias oUtils = new Utilerias();
 
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Genera el CBBQR.  ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Genera el CBBQR.  ");
           
             string myUrl = "https://verificacfdi.facturaelectronica.sat.gob.mx/default.aspx";
             string emisorRFC = CFDIg.Emisor_RFC.Trim();
@@ -251,7 +251,7 @@ namespace CFDI_v33
                                    + "&tt=" + Total + "&fe=" + ultimos8Sello; //Tantos últimos caracteres del sello digital del emisor.
             
            
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Genera el Archivo BMP del Codigo  QR  ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Genera el Archivo BMP del Codigo  QR  ");
 
             String Destion = CFDIg.ArchivoCBB; 
 
@@ -295,7 +295,7 @@ namespace CFDI_v33
             DataRow dr_FacturaG = ds_Nomina.FacturaG.NewRow();
 
 
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Asigna los Datos al renglon de FacturaG  ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Asigna los Datos al renglon de FacturaG  ");
             dr_FacturaG["tipoDeComprobante"]    = CFDIg.TipoDeComprobante;
             dr_FacturaG["version"]              = CFDIg.Version;
             dr_FacturaG["serie"]                = CFDIg.Serie;
@@ -318,7 +318,7 @@ namespace CFDI_v33
             dr_FacturaG["LeyendaIEPS"] = "IEPS"; 
             dr_FacturaG["PIEPST"] = 0d;
 
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Calcula el TOTAL de los Impuestos Trasladdos y Retenidos   ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Calcula el TOTAL de los Impuestos Trasladdos y Retenidos   ");
 
             double ImpTrasTotalIVA = 0;
             double ImpTrasTotalIEPS = 0;
@@ -366,7 +366,7 @@ namespace CFDI_v33
             // can differ from subtotal plus taxes.
             dr_FacturaG["total"]                = CFDIg.Total;
             
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de Sello Certificado UUID ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de Sello Certificado UUID ");
 
             dr_FacturaG["Regimen"] = CFDIg.Emisor_RegimenFiscal ;
 
@@ -385,7 +385,7 @@ namespace CFDI_v33
             dr_FacturaG["selloSAT"]            = CFDIg.DatosTimbrado_selloSAT;
             dr_FacturaG["CadenaOriginalSAT"]   = CFDIg.DatosTimbrado_CadenaTimbrado;
             
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de Emisor ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de Emisor ");
 
             dr_FacturaG["erfc"] = CFDIg.Emisor_RFC ;
             dr_FacturaG["enombre"] = CFDIg.Emisor_Nombre ;
@@ -406,7 +406,7 @@ namespace CFDI_v33
             if (string.IsNullOrEmpty(CFDIg.DatosComerciales_eTelefono))  dr_FacturaG["eTelefono"] = "" ; else dr_FacturaG["eTelefono"] = CFDIg.DatosComerciales_eTelefono;
            
             
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de XEmisor ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de XEmisor ");
             
              // The x* columns repeat the issuer address from the e* fields, so both address blocks
              // in the layout show the same data.
@@ -424,7 +424,7 @@ namespace CFDI_v33
              dr_FacturaG["xcodigoPostal"] = CFDIg.DatosComerciales_ecodigoPostal ;
             
 
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de Receptor ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos de Receptor ");
             
              dr_FacturaG["rrfc"] = CFDIg.Receptor_RFC ;
              dr_FacturaG["rnombre"] = CFDIg.Receptor_Nombre ;
@@ -445,7 +445,7 @@ namespace CFDI_v33
              dr_FacturaG["rcodigoPostal"] = CFDIg.DatosComerciales_rcodigoPostal ;
              dr_FacturaG["rTelefono"]     = CFDIg.DatosComerciales_rTelefono ;
              
-            l.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos Comerciales ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog  , DateTime.Now.ToString() + "         Datos Comerciales ");
             
             
             dr_FacturaG["CveCliente"]   = CFDIg.DatosComerciales_CveCliente;
@@ -493,11 +493,11 @@ namespace CFDI_v33
             /// Se asiganana a las variables de tipo datarow como dato BLOB 
             ///*/
            
-            using (Image imagen = Image.FromFile(Destion)) dr_FacturaG["CBBQR"] = l.ImageToByte(imagen);
+            using (Image imagen = Image.FromFile(Destion)) dr_FacturaG["CBBQR"] = oUtils.ImageToByte(imagen);
             // Logo 1 is embedded only if its file exists; otherwise the value from
             // DatosComerciales_Logotipo1 set above stays in place. Logotipo2 is never loaded from
             // a file here.
-            if (File.Exists(CFDIg.ArchivoLogo1)) using (Image logo = Image.FromFile(CFDIg.ArchivoLogo1)) dr_FacturaG["Logotipo1"] = l.ImageToByte(logo);
+            if (File.Exists(CFDIg.ArchivoLogo1)) using (Image logo = Image.FromFile(CFDIg.ArchivoLogo1)) dr_FacturaG["Logotipo1"] = oUtils.ImageToByte(logo);
             
 
 
@@ -517,7 +517,7 @@ namespace CFDI_v33
                 // three concepts with quantities 2, 0 and 1 give two FacturaD rows.
                 if (CFDId[t].Cantidad > 0)
                 {
-                    l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Datos Concepto " + t.ToString());
+                    oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Datos Concepto " + t.ToString());
                     DataRow  dr_FacturaD = ds_Nomina.FacturaD.NewRow();
                     // Serie and folio are repeated on each detail row, and these columns are what
                     // tie the detail rows to the header row.
@@ -593,7 +593,7 @@ namespace CFDI_v33
             }
 
             // Reaching this line means every header and detail row was added without an exception.
-            l.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "      Termina  Carga de datos de Factura ");
+            oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "      Termina  Carga de datos de Factura ");
 
 
 
