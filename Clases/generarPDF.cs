@@ -326,8 +326,7 @@ namespace Clases
                     }
                     pdfDoc.Close();
                     // Read after Close so the buffer holds the finished PDF.
-                    byte[] bytes = stream.ToArray();
-                    File.WriteAllBytes(SalidaPDF, bytes);
+                    File.WriteAllBytes(SalidaPDF, stream.ToArray());
                 }
               
                 // The temporary QR image is removed after rendering; a failed delete does not
@@ -345,9 +344,8 @@ namespace Clases
 
                 return SalidaPDF;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var s = ex.Message;
                 // A delete failure here escapes the catch and propagates to the caller.
                 if (!string.IsNullOrEmpty(qrPath))
                     File.Delete(qrPath);
