@@ -39,9 +39,8 @@ namespace DataBase
             {
                 if (!System.IO.Directory.Exists(raiz + @"Configuracion\"))
                     System.IO.Directory.CreateDirectory(raiz + @"Configuracion\");
-            }catch(Exception e)
+            }catch(Exception)
             {
-                string error = e.Message;
                 MessageBox.Show("No se puedieron crear las carpetas de configuracion");
             }
         }
@@ -115,9 +114,8 @@ namespace DataBase
 
                     }
                 }
-            }catch(Exception ex)
+            }catch(Exception)
             {
-                string error = ex.Message;
                 MessageBox.Show("No se pudo crear la base de datos");
             }
         }
