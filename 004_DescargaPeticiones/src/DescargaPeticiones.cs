@@ -169,13 +169,13 @@ namespace DescargaPeticiones
             // without the token.
             using (new OperationContextScope(vc.InnerChannel))
             {
-                var httpRequestpProperty = new HttpRequestMessageProperty();
+                var httpRequestProperty = new HttpRequestMessageProperty();
                 // The token goes in the HTTP Authorization header in WRAP form, with the quotes
                 // around it. An empty or expired token still gets sent, and the service rejects
                 // the call.
-                httpRequestpProperty.Headers["Authorization"] = "WRAP access_token=\"" + this.token + "\"";
+                httpRequestProperty.Headers["Authorization"] = "WRAP access_token=\"" + this.token + "\"";
                 OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name]
-                    = httpRequestpProperty;
+                    = httpRequestProperty;
 
                 // The signature is built here, so the certificate is read just before the call is
                 // made.
