@@ -35,7 +35,7 @@ public class DescargaXmlSat
         gtxtLog = txtLog;
     }
 
-    public string Controller_DescargaXmlSat(WebBrowser _wsSat2, string Usuario, string Password, DateTime FechaIni, DateTime FechaFin, string TipoER, string Estatus, string RutaDescargaXML, string Emisor, string captcha,bool Conexion)
+    public string Controller_DescargaXmlSat(WebBrowser wbSat, string Usuario, string Password, DateTime FechaIni, DateTime FechaFin, string TipoER, string Estatus, string RutaDescargaXML, string Emisor, string captcha,bool Conexion)
     {
         gUsuario = Usuario;
         gPassword = Password;
@@ -46,7 +46,7 @@ public class DescargaXmlSat
         gRutaDescargaXML = RutaDescargaXML;
         gEmisor = Emisor;
         gCaptcha = captcha;
-        _wbSat = _wsSat2;
+        _wbSat = wbSat;
         gConexion=Conexion;
 
         _wbSat.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(wbSAT_DocumentCompleted);

@@ -35,7 +35,7 @@ namespace DescargaXML
             _supplierStructure = true;
             gtxtLog = txtLog;
         }
-        public string Controller_DescargaXmlSat(WebBrowser _wsSat2, string Usuario, string Password, DateTime FechaIni, DateTime FechaFin, string TipoER, string Estatus, string RutaDescargaXML, string Emisor, string captcha, bool Conexion)
+        public string Controller_DescargaXmlSat(WebBrowser wbSat, string Usuario, string Password, DateTime FechaIni, DateTime FechaFin, string TipoER, string Estatus, string RutaDescargaXML, string Emisor, string captcha, bool Conexion)
         {
             gUsuario = Usuario;
             gPassword = Password;
@@ -46,7 +46,7 @@ namespace DescargaXML
             gRutaDescargaXML = RutaDescargaXML;
             gEmisor = Emisor;
             gCaptcha = captcha;
-            _wbSat = _wsSat2;
+            _wbSat = wbSat;
             gConexion = Conexion;
             _wbSat.DocumentCompleted += wbSAT_DocumentCompleted;
             Authenticate();
@@ -1066,9 +1066,8 @@ namespace DescargaXML
                 m_streamWriter.Close();
                 fs.Close();
             }
-            catch (Exception er)
+            catch (Exception)
             {
-                var xx = er.Message;
 
             }
         }
