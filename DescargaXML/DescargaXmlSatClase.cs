@@ -274,11 +274,11 @@ namespace DescargaXML
                     //Seccion que Selecciona el tipo de documento a buscar Vigentes y Cancelados o todos los que tenga en SAT
                     if (gEstatus.Trim() != "Todos")
                     {
-                        var ddlSatus = _wbSat.Document.GetElementById("ctl00_MainContent_DdlEstadoComprobante");
-                        if (ddlSatus != null)
+                        var ddlStatus = _wbSat.Document.GetElementById("ctl00_MainContent_DdlEstadoComprobante");
+                        if (ddlStatus != null)
                         {
-                            if (gEstatus.Trim() == "Cancelados") ddlSatus.SetAttribute("value", "0");
-                            if (gEstatus.Trim() == "Vigentes") ddlSatus.SetAttribute("value", "1");
+                            if (gEstatus.Trim() == "Cancelados") ddlStatus.SetAttribute("value", "0");
+                            if (gEstatus.Trim() == "Vigentes") ddlStatus.SetAttribute("value", "1");
                         }
                     }
 
@@ -338,12 +338,12 @@ namespace DescargaXML
 
                     // Loads the year, month and day
                     var posibleFechaEmision = new DateTime(year, month, day);
-                    var ddlYear = _wbSat.Document.GetElementById("ctl00_MainContent_CldFechaInicial2_Calendario_text");
+                    var txtFecha = _wbSat.Document.GetElementById("ctl00_MainContent_CldFechaInicial2_Calendario_text");
                     // The emitted query takes its start date as dd/MM/yyyy text. The button below
                     // opens the date picker.
-                    if (ddlYear != null) ddlYear.SetAttribute("value", posibleFechaEmision.ToString("dd/MM/yyyy"));
-                    var ddlYear1 = _wbSat.Document.GetElementById("ctl00_MainContent_CldFechaInicial2_BtnFecha2");
-                    if (ddlYear1 != null) ddlYear1.InvokeMember("click");
+                    if (txtFecha != null) txtFecha.SetAttribute("value", posibleFechaEmision.ToString("dd/MM/yyyy"));
+                    var btnFecha = _wbSat.Document.GetElementById("ctl00_MainContent_CldFechaInicial2_BtnFecha2");
+                    if (btnFecha != null) btnFecha.InvokeMember("click");
                     limite = DateTime.Now.AddMinutes(MinutosDeEsperaSAT);
                     while (true)
                     {
@@ -368,11 +368,11 @@ namespace DescargaXML
                     //Seccion que Selecciona el tipo de documento a buscar Vigentes y Cancelados o todos los que tenga en SAT
                     if (gEstatus.Trim() != "Todos")
                     {
-                        var ddlSatus = _wbSat.Document.GetElementById("ctl00_MainContent_DdlEstadoComprobante");
-                        if (ddlSatus != null)
+                        var ddlStatus = _wbSat.Document.GetElementById("ctl00_MainContent_DdlEstadoComprobante");
+                        if (ddlStatus != null)
                         {
-                            if (gEstatus.Trim() == "Cancelados") ddlSatus.SetAttribute("value", "0");
-                            if (gEstatus.Trim() == "Vigentes") ddlSatus.SetAttribute("value", "1");
+                            if (gEstatus.Trim() == "Cancelados") ddlStatus.SetAttribute("value", "0");
+                            if (gEstatus.Trim() == "Vigentes") ddlStatus.SetAttribute("value", "1");
                         }
                     }
 
