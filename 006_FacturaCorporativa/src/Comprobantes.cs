@@ -124,7 +124,7 @@ namespace Factura_Corporativa
             comprobante.json = Json;
 
             //4. Copiamos el dato para verificar el estado del comprobante
-            string UUID = comprobante.CfdiComprobante.CfdiComplemento.TfdTimbreFiscalDigital.Uuid.ToString();
+            string UUID = comprobante.CfdiComprobante.CfdiComplemento.TfdTimbreFiscalDigital.Uuid;
             string Total = comprobante.CfdiComprobante.Total.ToString();
             string RfcEmisor = comprobante.CfdiComprobante.Emisor.Rfc;
             string RfcReceptor = comprobante.CfdiComprobante.Receptor.Rfc;
@@ -154,12 +154,11 @@ namespace Factura_Corporativa
             try
             {
                 string status = "";
-                using (Herramientas.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService cancela = new Herramientas.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService())
+                using (Herramientas.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService consulta = new Herramientas.mx.gob.sat.facturaelectronica.consultaqr.ConsultaCFDIService())
                 {
-                    Herramientas.mx.gob.sat.facturaelectronica.consultaqr.Acuse acuse = new Herramientas.mx.gob.sat.facturaelectronica.consultaqr.Acuse();
                     // The query uses the same re/rr/tt/id keys as the stamp's QR code. Total is
                     // formatted with the current culture's decimal rules.
-                    acuse = cancela.Consulta("?re=" + RfcEmisor + "&rr=" + RfcReceptor + "&tt=" + Total + "&id=" + UUID);
+                    Herramientas.mx.gob.sat.facturaelectronica.consultaqr.Acuse acuse = consulta.Consulta("?re=" + RfcEmisor + "&rr=" + RfcReceptor + "&tt=" + Total + "&id=" + UUID);
                     status = acuse.Estado;
                 }
                 return status;
@@ -253,7 +252,7 @@ namespace Factura_Corporativa
             }
             // Keeps the text after the last backslash, so "C:\Descargas\a.xml" gives "a.xml". A
             // path with no backslash is returned whole.
-            string name = xml.Split("\\".ToCharArray())[xml.Split("\\".ToCharArray()).Count() - 1].ToString();
+            string name = xml.Split("\\".ToCharArray())[xml.Split("\\".ToCharArray()).Count() - 1];
             if (ruta != "")
                 System.IO.Directory.CreateDirectory(ruta);
             // When a file with the same name already exists in the destination, the incoming file
@@ -290,7 +289,7 @@ namespace Factura_Corporativa
                     ruta = traslado;
                     break;
             }
-            string name = xml.Split("\\".ToCharArray())[xml.Split("\\".ToCharArray()).Count() - 1].ToString();
+            string name = xml.Split("\\".ToCharArray())[xml.Split("\\".ToCharArray()).Count() - 1];
             if (System.IO.File.Exists(ruta + name))
                 ruta = duplicadas;
             return ruta + name;
