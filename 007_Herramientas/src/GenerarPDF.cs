@@ -354,8 +354,7 @@ namespace Herramientas
             catch(Exception ee)
             {
                 // The error is shown for this file, and the batch continues with the next one.
-                string msg = ee.Message;
-                MessageBox.Show("Hubo un error al intentar generar el PDF de " + archivo + ". Error: " + msg);
+                MessageBox.Show("Hubo un error al intentar generar el PDF de " + archivo + ". Error: " + ee.Message);
             }
         }
 

@@ -131,8 +131,7 @@ namespace Herramientas
             {
                 // Errors are handled here, so RunWorkerCompleted still runs and re-enables the
                 // button.
-                string mensaje = ex.Message;
-                MessageBox.Show("No se pudo actualizar el listado de EFOs, por favor comuniquese con el administrador y comente el siguiente error: " + mensaje);
+                MessageBox.Show("No se pudo actualizar el listado de EFOs, por favor comuniquese con el administrador y comente el siguiente error: " + ex.Message);
             }
         }
 

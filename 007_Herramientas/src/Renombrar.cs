@@ -124,8 +124,7 @@ namespace Herramientas
             }
             catch (Exception ex)
             {
-                string Mensaje = ex.Message;
-                MessageBox.Show("Hubo un error al intentar realizar las operaciones, por favor comuniquese con el proveedor. Error: " + Mensaje);
+                MessageBox.Show("Hubo un error al intentar realizar las operaciones, por favor comuniquese con el proveedor. Error: " + ex.Message);
             }
         }
         /// <summary>
@@ -172,8 +171,7 @@ namespace Herramientas
             }
             catch (Exception ex)
             {
-                string Mensaje = ex.Message;
-                MessageBox.Show("Hubo un error al intentar realizar las operaciones, por favor comuniquese con el proveedor. Error: " + Mensaje);
+                MessageBox.Show("Hubo un error al intentar realizar las operaciones, por favor comuniquese con el proveedor. Error: " + ex.Message);
             }
         }
         /// <summary>
@@ -220,8 +218,7 @@ namespace Herramientas
             }
             catch (Exception ex)
             {
-                string Mensaje = ex.Message;
-                MessageBox.Show("Hubo un error al intentar realizar las operaciones, por favor comuniquese con el proveedor. Error: " + Mensaje);
+                MessageBox.Show("Hubo un error al intentar realizar las operaciones, por favor comuniquese con el proveedor. Error: " + ex.Message);
             }
         }
         #endregion

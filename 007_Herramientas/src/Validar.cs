@@ -126,8 +126,7 @@ namespace Herramientas
             {
                 // A failure while listing folders is shown; the files gathered so far are still
                 // validated and reported.
-                string msgerror = ex.Message;
-                MessageBox.Show("Hubo un error al intentar leer la carpeta, el reporte solo tendra los archivos encontrados. Error: " + msgerror);
+                MessageBox.Show("Hubo un error al intentar leer la carpeta, el reporte solo tendra los archivos encontrados. Error: " + ex.Message);
             }
 
             /*Iniciar el proceso de las facturas*/
