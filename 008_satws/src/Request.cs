@@ -27,7 +27,7 @@ namespace sat_ws
             Requester.SolicitaDescargaServiceClient client = new Requester.SolicitaDescargaServiceClient();
             Requester.RespuestaSolicitudDescMasTercero response = null;
             
-            using (new OperationContextScope((IContextChannel)client.InnerChannel))
+            using (new OperationContextScope(client.InnerChannel))
             {
                 // Add a HTTP Header to an outgoing request
                 HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();

@@ -29,7 +29,7 @@ namespace sat_ws
             Verifier.RespuestaVerificaSolicitudDescMasTercero response = null;
             
             // The Authorization header applies to every poll made inside this scope.
-            using (new OperationContextScope((IContextChannel)client.InnerChannel))
+            using (new OperationContextScope(client.InnerChannel))
             {
                 // Add a HTTP Header to an outgoing request
                 HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();

@@ -27,7 +27,7 @@ namespace sat_ws
 
             // The header is stored on the current operation context, so it is sent with every call
             // made inside this scope, including each call in the loop below.
-            using (new OperationContextScope((IContextChannel)client.InnerChannel))
+            using (new OperationContextScope(client.InnerChannel))
             {
                 // Add a HTTP Header to an outgoing request
                 HttpRequestMessageProperty requestMessage = new HttpRequestMessageProperty();
@@ -38,7 +38,7 @@ namespace sat_ws
                 foreach (string package in packages)
                 {
                     Stream message;
-                    Downloader.RespuestaDescargaMasivaTerceros mensaje = client.Descargar(Request(package.ToString()), out message);
+                    Downloader.RespuestaDescargaMasivaTerceros mensaje = client.Descargar(Request(package), out message);
 
                     // Only packages answered with CodEstatus 5000 are written. Others are skipped
                     // without any message.
