@@ -253,10 +253,10 @@ namespace CFDI_v33
            
             oUtils.EscribeArchivoLog(CFDIg.ArchivoLog, DateTime.Now.ToString() + "         Genera el Archivo BMP del Codigo  QR  ");
 
-            String Destion = CFDIg.ArchivoCBB; 
+            String Destino = CFDIg.ArchivoCBB; 
 
             //Verificamos si existe el archivo 
-            if (File.Exists(Destion))
+            if (File.Exists(Destino))
             {
                 //Eliminamos el archivo
                 try
@@ -264,9 +264,9 @@ namespace CFDI_v33
                     // An old image is removed first, so the file read back below is the one
                     // encoded in this run. A failed delete is ignored, and Save then overwrites or
                     // throws.
-                    File.Delete(Destion);
+                    File.Delete(Destino);
                 }
-                catch (Exception E)
+                catch (Exception)
                 {
 
                 }
@@ -290,7 +290,7 @@ namespace CFDI_v33
             qrCodeEncoder.QRCodeForegroundColor = System.Drawing.Color.FromArgb(qrforecolor);
             // The string is encoded as ASCII. Any non-ASCII character in the RFCs or the UUID
             // would be replaced, and the QR code would no longer match the receipt.
-            using (Bitmap qr = qrCodeEncoder.Encode(qrString , System.Text.Encoding.ASCII)) qr.Save( Destion );
+            using (Bitmap qr = qrCodeEncoder.Encode(qrString , System.Text.Encoding.ASCII)) qr.Save( Destino );
                        
             DataRow dr_FacturaG = ds_Nomina.FacturaG.NewRow();
 
@@ -493,7 +493,7 @@ namespace CFDI_v33
             /// Se asiganana a las variables de tipo datarow como dato BLOB 
             ///*/
            
-            using (Image imagen = Image.FromFile(Destion)) dr_FacturaG["CBBQR"] = oUtils.ImageToByte(imagen);
+            using (Image imagen = Image.FromFile(Destino)) dr_FacturaG["CBBQR"] = oUtils.ImageToByte(imagen);
             // Logo 1 is embedded only if its file exists; otherwise the value from
             // DatosComerciales_Logotipo1 set above stays in place. Logotipo2 is never loaded from
             // a file here.

@@ -36,8 +36,6 @@ namespace CFDI_v33
                 DateTime fechaExpedicion = DateTime.Now;
                 DateTime fechaemision = DateTime.Now;
 
-                int ValGeneraXml = 0;
-
                 U1.EscribeArchivoLog(CFDIg.ArchivoLog, System.DateTime.Now.ToString() + "     Se obtiene el Certificado y No de Certificado " );
                 // This first call only collects certificate data: the certificate text, its number
                 // and its expiry. The placeholder string passed as the text to sign is not the

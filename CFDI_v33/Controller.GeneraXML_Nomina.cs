@@ -30,19 +30,6 @@ namespace CFDI_v33
                 string C_SNCP = "0";                    //  Va por default en CERO
                 string cMensaje = "";
 
-                // cFechaInicial, cFechaFinal and cDiasCalculo are set but not read anywhere in
-                // this method.
-                DateTime cFechaInicial;
-                DateTime cFechaFinal;
-
-                int cDiasCalculo;
-
-                //fecha del servidor local
-                cFechaInicial = System.DateTime.Now;
-                cFechaFinal = System.DateTime.Now;
-
-                cDiasCalculo = 0;
-
                 UTL.EscribeArchivoLog(CFDIg.ArchivoLog, (System.DateTime.Now).ToString() + "     Se obtiene el Certificado y No de Certificado ");
                 // This first call is made only for its certificate outputs (number and certificate
                 // text), which must be present as attributes before the original string is built.
@@ -52,7 +39,6 @@ namespace CFDI_v33
 
                 UTL.EscribeArchivoLog(CFDIg.ArchivoLog, (System.DateTime.Now).ToString() + "     Quita del certificado los caracteres con codigo ascci 10 y 13  ");
                 string xCertificado = "";  // variable temporal para obtener el certificado
-                int fAsci = 1;
 
                 //recorremos la cadena del certificado
 
@@ -212,15 +198,11 @@ namespace CFDI_v33
                         UTL.AgregaAtributo("S", "$", ref documento, ref nConcepto, "Importe", String.Format("{0:0.00}", CFDId[i].Importe), "");
                         UTL.AgregaAtributo("S", "$", ref documento, ref nConcepto, "Descuento", String.Format("{0:0.00}", CFDId[i].Descuento), "");
 
-                        bool impuestos_agregados = false;
-
                         nConceptos.AppendChild(nConcepto);
                     }
                 }
 
                 nComprobante.AppendChild(nConceptos);
-
-                bool Complemento_Agregado = false;
 
                 // The Comprobante node is attached to the document before the Complemento is built
                 // and appended to it. The nodes are live, so later appends still show up in
@@ -407,8 +389,6 @@ namespace CFDI_v33
                                         nNPercepcion.AppendChild(nNHorasExtraT);
                                     }
                                 }
-
-                                bool impuestos_agregados = false;
 
                                 nNPercepciones.AppendChild(nNPercepcion);
 
