@@ -902,7 +902,6 @@ namespace DescargaXML
                 receptor_nombre = infoGeneral.Receptor_Nombre;
                 receptor_UsoCFDI = infoGeneral.Receptor_UsoCFDI;
 
-                Double TotImpuestosTrasladados = 0;
                 Double TotImpuestosRetenciones = 0;
                 Double TotIVATrasladado = 0;
                 Double TotIVARetenciones = 0;
