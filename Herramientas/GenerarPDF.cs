@@ -242,7 +242,7 @@ namespace Herramientas
 
                 // The QR encodes the emitter RFC, receiver RFC, total and UUID as read. A field
                 // missing from the XML leaves its key with an empty value.
-                String cb = $"?re={rfcEmisor}&rr={rfcReceptor}&tt={total}&id={UUID}";
+                String qr_url = $"?re={rfcEmisor}&rr={rfcReceptor}&tt={total}&id={UUID}";
                 // One QR file in the chosen folder is overwritten for every invoice. XMLWorker
                 // reads it from this path during ParseXHtml, so it must stay on disk until the PDF
                 // has been written and is deleted only afterwards.
@@ -250,7 +250,7 @@ namespace Herramientas
 
                 using(QRCodeGenerator qrGenerator = new QRCodeGenerator())
                 // Level Q lets the symbol be read with roughly a quarter of it damaged.
-                using(QRCodeData qrCodeData = qrGenerator.CreateQrCode(cb, QRCodeGenerator.ECCLevel.Q))
+                using(QRCodeData qrCodeData = qrGenerator.CreateQrCode(qr_url, QRCodeGenerator.ECCLevel.Q))
                 using(QRCode qrCode = new QRCode(qrCodeData))
                 // 20 pixels per module, so a 29-module symbol is 580 px wide before the quiet-zone
                 // border.
