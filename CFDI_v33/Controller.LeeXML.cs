@@ -388,12 +388,12 @@ namespace CFDI_v33
                 Paso = "Load XML";
                 // The whole file is loaded into memory. All later lookups go through this one
                 // document.
-                XmlDocument nodesOutput = new XmlDocument();
+                XmlDocument documentoXML = new XmlDocument();
                 try
                 {
                     // A missing file, a path error and malformed XML all land in the catch below.
                     // They all give the same message, and no step name is added.
-                    nodesOutput.Load(ArchivoXML);
+                    documentoXML.Load(ArchivoXML);
                 }
                 catch
                 {
@@ -405,7 +405,7 @@ namespace CFDI_v33
                 // The lookup matches the qualified name with the "cfdi:" prefix, not the
                 // namespace. A file that binds the namespace to another prefix gives an empty
                 // list, and Item(0) is then null.
-                XmlNodeList NodeComprobante = nodesOutput.GetElementsByTagName("cfdi:Comprobante");
+                XmlNodeList NodeComprobante = documentoXML.GetElementsByTagName("cfdi:Comprobante");
                 //'VERSION DEL CFDI
                 string VersionCFDI = "";
                 try
@@ -489,7 +489,7 @@ namespace CFDI_v33
                     // treated as an error.
                     try
                     {
-                        XmlNodeList NodoRelacionados = nodesOutput.GetElementsByTagName("cfdi:CfdiRelacionados");
+                        XmlNodeList NodoRelacionados = documentoXML.GetElementsByTagName("cfdi:CfdiRelacionados");
                         CFDIg.CfdiRelacionado_TipoRelacion = NodoRelacionados.Item(0).Attributes["TipoRelacion"].Value.ToString();
                         // Only the first three related UUIDs are kept, by position. Any fourth or
                         // later cfdi:CfdiRelacionado is read over but not stored.
@@ -506,7 +506,7 @@ namespace CFDI_v33
                     Paso = "Get Element EMISOR 3.3";
                     // Takes the first cfdi:Emisor anywhere in the document, which in a CFDI is the
                     // one directly under the root.
-                    XmlNodeList ListaEmisores = nodesOutput.GetElementsByTagName("cfdi:Emisor");
+                    XmlNodeList ListaEmisores = documentoXML.GetElementsByTagName("cfdi:Emisor");
                     CFDIg.Emisor_RegimenFiscal = ListaEmisores.Item(0).Attributes["RegimenFiscal"].Value.ToString();  //  'ATRIBUTO REQUERIDO
                     CFDIg.Emisor_RFC = ListaEmisores.Item(0).Attributes["Rfc"].Value.ToString();  // ' ATRIBUTO REQUERIDO
                     // Nombre is optional for the issuer. The catch sets "" explicitly, which is
@@ -523,7 +523,7 @@ namespace CFDI_v33
                     // Like the issuer lookup, this uses the first cfdi:Receptor element in
                     // document order. The payroll receiver uses the nomina12 prefix, so it does
                     // not match this name.
-                    XmlNodeList ListaReceptores = nodesOutput.GetElementsByTagName("cfdi:Receptor");
+                    XmlNodeList ListaReceptores = documentoXML.GetElementsByTagName("cfdi:Receptor");
                     CFDIg.Receptor_RFC = ListaReceptores.Item(0).Attributes["Rfc"].Value.ToString();// 'ATRIBUTO REQUERIDO
                     try
                     {
@@ -549,7 +549,7 @@ namespace CFDI_v33
                     Paso = "Get Element CONCEPTOS 3.3";
                     // Each child of cfdi:Conceptos fills CFDId at the same index. CFDId must
                     // therefore have at least as many entries as there are concepts.
-                    XmlNodeList NodoConceptos = nodesOutput.GetElementsByTagName("cfdi:Conceptos");
+                    XmlNodeList NodoConceptos = documentoXML.GetElementsByTagName("cfdi:Conceptos");
                     for (int iConcepto = 0; iConcepto < NodoConceptos.Item(0).ChildNodes.Count; iConcepto++)
                     {
                         Paso = "Get Element CONCEPTOS 3.3 i = " + iConcepto.ToString();
@@ -585,10 +585,10 @@ namespace CFDI_v33
                             {
                                 for (int im = 0; im < NodosHijosDelConcepto.Item(nHijosDelCpto).ChildNodes.Count; im++)
                                 {
-                                    string Name1 = NodosHijosDelConcepto.Item(nHijosDelCpto).ChildNodes.Item(im).Name;
+                                    string NombreHijo = NodosHijosDelConcepto.Item(nHijosDelCpto).ChildNodes.Item(im).Name;
                                     // Transferred taxes and withheld taxes are separate child
                                     // nodes, each holding one entry per tax.
-                                    if (Name1.Contains("Traslados"))
+                                    if (NombreHijo.Contains("Traslados"))
                                     {
                                         XmlNodeList ListaImpuestoTraslados = NodosHijosDelConcepto.Item(nHijosDelCpto).ChildNodes.Item(im).ChildNodes;
                                         for (int t = 0; t < ListaImpuestoTraslados.Count; t++)
@@ -650,7 +650,7 @@ namespace CFDI_v33
                                     // Withholdings use the same layout as transfers. Here "002"
                                     // goes to the withheld IVA fields and "001" to the withheld
                                     // ISR fields.
-                                    if (Name1.Contains("Retenciones"))
+                                    if (NombreHijo.Contains("Retenciones"))
                                     {
                                         XmlNodeList ImpuestosRetenidos = NodosHijosDelConcepto.Item(nHijosDelCpto).ChildNodes.Item(im).ChildNodes;
                                         for (int r = 0; r < ImpuestosRetenidos.Count; r++)
@@ -704,14 +704,14 @@ namespace CFDI_v33
                     // Only direct children of the root are scanned. That way the concept-level
                     // cfdi:Impuestos nodes, which also carry this name, are never taken for the
                     // document totals.
-                    for (int i = 0; i < nodesOutput.DocumentElement.ChildNodes.Count; i++)
+                    for (int i = 0; i < documentoXML.DocumentElement.ChildNodes.Count; i++)
                     {
                         // ToUpper() makes the name match independent of case. The "cfdi:" prefix
                         // is still required.
-                        if (nodesOutput.DocumentElement.ChildNodes.Item(i).Name.ToUpper() == "CFDI:IMPUESTOS")
+                        if (documentoXML.DocumentElement.ChildNodes.Item(i).Name.ToUpper() == "CFDI:IMPUESTOS")
                         {
                             Paso = "Get Nodos IMPUESTOS  3.3 encontrado";
-                            XmlNode ImpuestosCFDI = nodesOutput.DocumentElement.ChildNodes.Item(i);
+                            XmlNode ImpuestosCFDI = documentoXML.DocumentElement.ChildNodes.Item(i);
                             // Both totals are optional. A document with only transfers or only
                             // withholdings keeps 0 for the other one.
                             try
@@ -773,7 +773,7 @@ namespace CFDI_v33
                     Paso = "Get Nodo TIMBRE 3.3 ";
                     // The stamp element is required in both versions. An unstamped file fails at
                     // "Get Nodo TIMBRE" even though the header has already been filled.
-                    XmlNodeList nodeTimbrado = nodesOutput.GetElementsByTagName("tfd:TimbreFiscalDigital");
+                    XmlNodeList nodeTimbrado = documentoXML.GetElementsByTagName("tfd:TimbreFiscalDigital");
                     CFDIg.DatosTimbrado_versiont = nodeTimbrado.Item(0).Attributes["Version"].Value.ToString();
                     CFDIg.DatosTimbrado_selloSAT = nodeTimbrado.Item(0).Attributes["SelloSAT"].Value.ToString();
                     CFDIg.DatosTimbrado_noCertificadoSAT = nodeTimbrado.Item(0).Attributes["NoCertificadoSAT"].Value.ToString();
@@ -892,7 +892,7 @@ namespace CFDI_v33
                     catch { }
 
                     Paso = "Get Nodo Emisor 3.2 ";
-                    XmlNodeList ListaEmisores32 = nodesOutput.GetElementsByTagName("cfdi:Emisor");
+                    XmlNodeList ListaEmisores32 = documentoXML.GetElementsByTagName("cfdi:Emisor");
                     // In 3.2 the issuer RFC attribute is lowercase "rfc". The 3.3 branch reads
                     // "Rfc".
                     CFDIg.Emisor_RFC = ListaEmisores32.Item(0).Attributes["rfc"].Value.ToString();  // ' ATRIBUTO REQUERIDO
@@ -908,10 +908,10 @@ namespace CFDI_v33
                     // In 3.2 the issuer regime is a cfdi:RegimenFiscal child element with a
                     // Regimen attribute, not an attribute of cfdi:Emisor. The element is required
                     // here.
-                    XmlNodeList ListaRegimenFiscal = nodesOutput.GetElementsByTagName("cfdi:RegimenFiscal");
+                    XmlNodeList ListaRegimenFiscal = documentoXML.GetElementsByTagName("cfdi:RegimenFiscal");
                     CFDIg.Emisor_RegimenFiscal = ListaRegimenFiscal.Item(0).Attributes["Regimen"].Value.ToString();  //  'ATRIBUTO REQUERIDO
                     Paso = "Get Nodo Receptor 3.2 ";
-                    XmlNodeList ListaReceptores32 = nodesOutput.GetElementsByTagName("cfdi:Receptor");
+                    XmlNodeList ListaReceptores32 = documentoXML.GetElementsByTagName("cfdi:Receptor");
                     // Version 3.2 has no UsoCFDI, ResidenciaFiscal or NumRegIdTrib, so those
                     // fields stay "".
                     CFDIg.Receptor_RFC = ListaReceptores32.Item(0).Attributes["rfc"].Value.ToString();// 'ATRIBUTO REQUERIDO
@@ -924,7 +924,7 @@ namespace CFDI_v33
                         CFDIg.Receptor_Nombre = "";
                     }
                     Paso = "Get Nodo Concepto 3.2 ";
-                    XmlNodeList NodoConceptos32 = nodesOutput.GetElementsByTagName("cfdi:Conceptos");
+                    XmlNodeList NodoConceptos32 = documentoXML.GetElementsByTagName("cfdi:Conceptos");
                     // As in 3.3, each concept fills CFDId at its own position. Version 3.2
                     // concepts have no ClaveUnidad or ClaveProdServ, so those stay "".
                     for (int iConcepto = 0; iConcepto < NodoConceptos32.Item(0).ChildNodes.Count; iConcepto++)
@@ -966,12 +966,12 @@ namespace CFDI_v33
                     }
                     // Like in 3.3, only direct children of the root are scanned for the
                     // document-level cfdi:Impuestos node.
-                    for (int i = 0; i < nodesOutput.DocumentElement.ChildNodes.Count; i++)
+                    for (int i = 0; i < documentoXML.DocumentElement.ChildNodes.Count; i++)
                     {
-                        if (nodesOutput.DocumentElement.ChildNodes.Item(i).Name.ToUpper() == "CFDI:IMPUESTOS")
+                        if (documentoXML.DocumentElement.ChildNodes.Item(i).Name.ToUpper() == "CFDI:IMPUESTOS")
                         {
                             Paso = "Get Nodo Impuestos 3.2 ";
-                            XmlNode ImpuestosCFDI = nodesOutput.DocumentElement.ChildNodes.Item(i);
+                            XmlNode ImpuestosCFDI = documentoXML.DocumentElement.ChildNodes.Item(i);
                             try
                             {
                                 // The 3.2 totals use lowercase first letters and are optional.
@@ -1018,7 +1018,7 @@ namespace CFDI_v33
                     Paso = "Get nodo TIMBRE 3.2 ";
                     // The 3.2 stamp uses lowercase "version", "selloSAT", "noCertificadoSAT" and
                     // "selloCFD", but "FechaTimbrado" and "UUID" stay capitalized.
-                    XmlNodeList nodeTimbrado = nodesOutput.GetElementsByTagName("tfd:TimbreFiscalDigital");
+                    XmlNodeList nodeTimbrado = documentoXML.GetElementsByTagName("tfd:TimbreFiscalDigital");
                     CFDIg.DatosTimbrado_versiont = nodeTimbrado.Item(0).Attributes["version"].Value.ToString();
                     CFDIg.DatosTimbrado_selloSAT = nodeTimbrado.Item(0).Attributes["selloSAT"].Value.ToString();
                     CFDIg.DatosTimbrado_noCertificadoSAT = nodeTimbrado.Item(0).Attributes["noCertificadoSAT"].Value.ToString();
@@ -1033,7 +1033,7 @@ namespace CFDI_v33
                 Paso = "Get Version de Nomina ";
                 // The payroll complement is looked up by the "nomina12:" prefix regardless of the
                 // CFDI version. If it is absent, the whole 1.2 block is skipped.
-                XmlNodeList ListaNomina = nodesOutput.GetElementsByTagName("nomina12:Nomina");
+                XmlNodeList ListaNomina = documentoXML.GetElementsByTagName("nomina12:Nomina");
                 if (ListaNomina.Count > 0)
                 {
                     Paso = "Get Nomina 1.2 Atributos";
@@ -1057,7 +1057,7 @@ namespace CFDI_v33
                     Nomina.FechaInicialPago = ListaNomina.Item(0).Attributes["FechaInicialPago"].Value.ToString();
                     Nomina.FechaPago = ListaNomina.Item(0).Attributes["FechaPago"].Value.ToString();
                     //' NODO PATRON 
-                    XmlNodeList ListaNominaPatron = nodesOutput.GetElementsByTagName("nomina12:Emisor");
+                    XmlNodeList ListaNominaPatron = documentoXML.GetElementsByTagName("nomina12:Emisor");
                     try
                     {
                         Nomina.Emisor_RegistroPatronal = ListaNominaPatron.Item(0).Attributes["RegistroPatronal"].Value.ToString();
@@ -1082,7 +1082,7 @@ namespace CFDI_v33
                     Paso = "Get Nomina 1.2 Receptor ";
                     // Every payroll receiver attribute is read with its own catch, so any subset
                     // may be missing without failing the read.
-                    XmlNodeList ListaNominaEmpleado = nodesOutput.GetElementsByTagName("nomina12:Receptor");
+                    XmlNodeList ListaNominaEmpleado = documentoXML.GetElementsByTagName("nomina12:Receptor");
                     try
                     {
                         Nomina.Receptor_ClaveEntFed = ListaNominaEmpleado.Item(0).Attributes["ClaveEntFed"].Value.ToString();
@@ -1161,7 +1161,7 @@ namespace CFDI_v33
                     }
                     catch { }
                     Paso = "Get Nomina 1.2 Percepciones ";
-                    XmlNodeList ListaPercepciones = nodesOutput.GetElementsByTagName("nomina12:Percepciones");
+                    XmlNodeList ListaPercepciones = documentoXML.GetElementsByTagName("nomina12:Percepciones");
                     // Perceptions are optional as a whole. When the element exists, each child
                     // must still carry all five attributes read in the loop.
                     if (ListaPercepciones.Count > 0)
@@ -1204,13 +1204,13 @@ namespace CFDI_v33
                         }
                     }
                     Paso = "Get Nomina 1.2 Deducciones ";
-                    XmlNodeList Lista_ = nodesOutput.GetElementsByTagName("nomina12:Deducciones");
+                    XmlNodeList ListaDeducciones = documentoXML.GetElementsByTagName("nomina12:Deducciones");
                     // Deductions are optional. Both totals fall back to 0 explicitly when absent.
-                    if (Lista_.Count > 0)
+                    if (ListaDeducciones.Count > 0)
                     {
                         try
                         {
-                            Nomina.Deducciones_TotalImpuestosRetenidos = Convert.ToDouble(Lista_.Item(0).Attributes["TotalImpuestosRetenidos"].Value.ToString());
+                            Nomina.Deducciones_TotalImpuestosRetenidos = Convert.ToDouble(ListaDeducciones.Item(0).Attributes["TotalImpuestosRetenidos"].Value.ToString());
                         }
                         catch
                         {
@@ -1218,7 +1218,7 @@ namespace CFDI_v33
                         }
                         try
                         {
-                            Nomina.Deducciones_TotalOtrasDeducciones = Convert.ToDouble(Lista_.Item(0).Attributes["TotalOtrasDeducciones"].Value.ToString());
+                            Nomina.Deducciones_TotalOtrasDeducciones = Convert.ToDouble(ListaDeducciones.Item(0).Attributes["TotalOtrasDeducciones"].Value.ToString());
                         }
                         catch
                         {
@@ -1226,17 +1226,17 @@ namespace CFDI_v33
                         }
                         // Each deduction fills Nomina_Deducciones at its own position, and all
                         // four attributes are required.
-                        for (int i = 0; i < Lista_.Item(0).ChildNodes.Count; i++)
+                        for (int i = 0; i < ListaDeducciones.Item(0).ChildNodes.Count; i++)
                         {
                             Paso = "Get Nomina 1.2 Deducciones i = " + i.ToString();
-                            Nomina_Deducciones[i].TipoDeduccion = Lista_.Item(0).ChildNodes.Item(i).Attributes["TipoDeduccion"].Value.ToString();
-                            Nomina_Deducciones[i].Clave = Lista_.Item(0).ChildNodes.Item(i).Attributes["Clave"].Value.ToString();
-                            Nomina_Deducciones[i].Concepto = Lista_.Item(0).ChildNodes.Item(i).Attributes["Concepto"].Value.ToString();
-                            Nomina_Deducciones[i].Importe = Convert.ToDouble(Lista_.Item(0).ChildNodes.Item(i).Attributes["Importe"].Value.ToString());
+                            Nomina_Deducciones[i].TipoDeduccion = ListaDeducciones.Item(0).ChildNodes.Item(i).Attributes["TipoDeduccion"].Value.ToString();
+                            Nomina_Deducciones[i].Clave = ListaDeducciones.Item(0).ChildNodes.Item(i).Attributes["Clave"].Value.ToString();
+                            Nomina_Deducciones[i].Concepto = ListaDeducciones.Item(0).ChildNodes.Item(i).Attributes["Concepto"].Value.ToString();
+                            Nomina_Deducciones[i].Importe = Convert.ToDouble(ListaDeducciones.Item(0).ChildNodes.Item(i).Attributes["Importe"].Value.ToString());
                         }
                     }
                     Paso = "Get Nomina 1.2 Otros Pagos ";
-                    XmlNodeList ListaOtrosPagos = nodesOutput.GetElementsByTagName("nomina12:OtrosPagos");
+                    XmlNodeList ListaOtrosPagos = documentoXML.GetElementsByTagName("nomina12:OtrosPagos");
                     if (ListaOtrosPagos.Count > 0)
                     {
                         // Paso is set before every read in this loop, so an error names both the
@@ -1280,7 +1280,7 @@ namespace CFDI_v33
                 Paso = "Get Nomina 1.1  ";
                 // Payroll 1.1 is checked on its own after 1.2. If a file carries both, the 1.1
                 // values overwrite whatever fields 1.2 set.
-                ListaNomina = nodesOutput.GetElementsByTagName("nomina:Nomina");
+                ListaNomina = documentoXML.GetElementsByTagName("nomina:Nomina");
                 if (ListaNomina.Count > 0)
                 {
                     Paso = "Get Nomina 1.1 Atributos ";
@@ -1385,7 +1385,7 @@ namespace CFDI_v33
                     }
                     catch { }
                     Paso = "Get Nomina 1.1 Percepciones ";
-                    XmlNodeList ListaPercepciones = nodesOutput.GetElementsByTagName("nomina:Percepciones");
+                    XmlNodeList ListaPercepciones = documentoXML.GetElementsByTagName("nomina:Percepciones");
                     // In 1.1, perceptions carry only TotalExento and TotalGravado. TotalSueldos
                     // and the other perception totals stay 0.
                     if (ListaPercepciones.Count > 0)
@@ -1411,24 +1411,24 @@ namespace CFDI_v33
                         }
                     }
                     Paso = "Get Nomina 1.1 Deducciones ";
-                    XmlNodeList Lista_11 = nodesOutput.GetElementsByTagName("nomina:Deducciones");
-                    if (Lista_11.Count > 0)
+                    XmlNodeList ListaDeducciones11 = documentoXML.GetElementsByTagName("nomina:Deducciones");
+                    if (ListaDeducciones11.Count > 0)
                     {
-                        Nomina.Deducciones_TotalImpuestosRetenidos = Convert.ToDouble(Lista_11.Item(0).Attributes["TotalGravado"].Value.ToString());
-                        Nomina.Deducciones_TotalOtrasDeducciones = Convert.ToDouble(Lista_11.Item(0).Attributes["TotalExento"].Value.ToString());
+                        Nomina.Deducciones_TotalImpuestosRetenidos = Convert.ToDouble(ListaDeducciones11.Item(0).Attributes["TotalGravado"].Value.ToString());
+                        Nomina.Deducciones_TotalOtrasDeducciones = Convert.ToDouble(ListaDeducciones11.Item(0).Attributes["TotalExento"].Value.ToString());
                         // Each 1.1 deduction fills Nomina_Deducciones by position, and all five
                         // attributes are required.
-                        for (int i = 0; i < Lista_11.Item(0).ChildNodes.Count; i++)
+                        for (int i = 0; i < ListaDeducciones11.Item(0).ChildNodes.Count; i++)
                         {
                             Paso = "Get Nomina 1.1 Deducciones i = " + i.ToString();
-                            Nomina_Deducciones[i].TipoDeduccion = Lista_11.Item(0).ChildNodes.Item(i).Attributes["TipoDeduccion"].Value.ToString();
-                            Nomina_Deducciones[i].Clave = Lista_11.Item(0).ChildNodes.Item(i).Attributes["Clave"].Value.ToString();
-                            Nomina_Deducciones[i].Concepto = Lista_11.Item(0).ChildNodes.Item(i).Attributes["Concepto"].Value.ToString();
+                            Nomina_Deducciones[i].TipoDeduccion = ListaDeducciones11.Item(0).ChildNodes.Item(i).Attributes["TipoDeduccion"].Value.ToString();
+                            Nomina_Deducciones[i].Clave = ListaDeducciones11.Item(0).ChildNodes.Item(i).Attributes["Clave"].Value.ToString();
+                            Nomina_Deducciones[i].Concepto = ListaDeducciones11.Item(0).ChildNodes.Item(i).Attributes["Concepto"].Value.ToString();
                             // Version 1.1 splits each deduction into a taxed part and an exempt
                             // part, and this stores their sum. For example, ImporteGravado 150.25
                             // and ImporteExento 49.75 give Importe 200.
-                            Nomina_Deducciones[i].Importe = Convert.ToDouble(Lista_11.Item(0).ChildNodes.Item(i).Attributes["ImporteGravado"].Value.ToString()) +
-                                                            Convert.ToDouble(Lista_11.Item(0).ChildNodes.Item(i).Attributes["ImporteExento"].Value.ToString());
+                            Nomina_Deducciones[i].Importe = Convert.ToDouble(ListaDeducciones11.Item(0).ChildNodes.Item(i).Attributes["ImporteGravado"].Value.ToString()) +
+                                                            Convert.ToDouble(ListaDeducciones11.Item(0).ChildNodes.Item(i).Attributes["ImporteExento"].Value.ToString());
                         }
                     }
 
@@ -1439,14 +1439,14 @@ namespace CFDI_v33
                 // The payment complement is looked up by the "pago10:" prefix. Every payment and
                 // related-document attribute is read as optional, so a partially filled payment
                 // never fails the read.
-                XmlNodeList ListapPagos = nodesOutput.GetElementsByTagName("pago10:Pagos");
-                if (ListapPagos.Count > 0)
+                XmlNodeList ListaPagos = documentoXML.GetElementsByTagName("pago10:Pagos");
+                if (ListaPagos.Count > 0)
                 {
                     // Version is the one required attribute here. A pago10:Pagos element without
                     // it ends the read at "Get Pagos 1.1".
-                    Pagos.Version = ListapPagos.Item(0).Attributes["Version"].Value.ToString();
+                    Pagos.Version = ListaPagos.Item(0).Attributes["Version"].Value.ToString();
                     int d = 0;
-                    for (int i = 0; i < ListapPagos.Item(0).ChildNodes.Count; i++)
+                    for (int i = 0; i < ListaPagos.Item(0).ChildNodes.Count; i++)
                     {
                         Paso = "Get Pagos 1.1 Atributos i = " + i.ToString();
                         // Stores the payment's position, from 1, so that related documents read
@@ -1454,79 +1454,79 @@ namespace CFDI_v33
                         Pago[i].IDPago = i + 1;
                         try
                         {
-                            Pago[i].CtaBeneficiario = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["CtaBeneficiario"].Value.ToString();
+                            Pago[i].CtaBeneficiario = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["CtaBeneficiario"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].RfcEmisorCtaBen = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["RfcEmisorCtaBen"].Value.ToString();
+                            Pago[i].RfcEmisorCtaBen = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["RfcEmisorCtaBen"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].CtaOrdenante = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["CtaOrdenante"].Value.ToString();
+                            Pago[i].CtaOrdenante = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["CtaOrdenante"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].RfcEmisorCtaOrd = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["RfcEmisorCtaOrd"].Value.ToString();
+                            Pago[i].RfcEmisorCtaOrd = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["RfcEmisorCtaOrd"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].NumOperacion = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["NumOperacion"].Value.ToString();
+                            Pago[i].NumOperacion = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["NumOperacion"].Value.ToString();
                         }
                         catch { }
                         try
                         {
                             // Monto and TipoCambioP stay 0 when absent or unparseable.
-                            Pago[i].Monto = Convert.ToDouble(ListapPagos.Item(0).ChildNodes.Item(i).Attributes["Monto"].Value.ToString());
+                            Pago[i].Monto = Convert.ToDouble(ListaPagos.Item(0).ChildNodes.Item(i).Attributes["Monto"].Value.ToString());
                         }
                         catch { }
                         try
                         {
-                            Pago[i].TipoCambioP = Convert.ToDouble(ListapPagos.Item(0).ChildNodes.Item(i).Attributes["TipoCambioP"].Value.ToString());
+                            Pago[i].TipoCambioP = Convert.ToDouble(ListaPagos.Item(0).ChildNodes.Item(i).Attributes["TipoCambioP"].Value.ToString());
                         }
                         catch { }
                         try
                         {
-                            Pago[i].MonedaP = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["MonedaP"].Value.ToString();
+                            Pago[i].MonedaP = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["MonedaP"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].FormaDePagoP = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["FormaDePagoP"].Value.ToString();
+                            Pago[i].FormaDePagoP = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["FormaDePagoP"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].FechaPago = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["FechaPago"].Value.ToString();
+                            Pago[i].FechaPago = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["FechaPago"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].TipoCadPago = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["TipoCadPago"].Value.ToString();
+                            Pago[i].TipoCadPago = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["TipoCadPago"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].CertPago = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["CertPago"].Value.ToString();
+                            Pago[i].CertPago = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["CertPago"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].CadPago = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["CadPago"].Value.ToString();
+                            Pago[i].CadPago = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["CadPago"].Value.ToString();
                         }
                         catch { }
                         try
                         {
-                            Pago[i].SelloPago = ListapPagos.Item(0).ChildNodes.Item(i).Attributes["SelloPago"].Value.ToString();
+                            Pago[i].SelloPago = ListaPagos.Item(0).ChildNodes.Item(i).Attributes["SelloPago"].Value.ToString();
                         }
                         catch { }
                         Paso = "Get Doc Relacionados 1.1  i = " + i.ToString();
                         // Every child of a payment is taken as a related document. The attribute
                         // reads below tolerate nodes that lack them.
-                        XmlNodeList ListaDocRel = ListapPagos.Item(0).ChildNodes.Item(i).ChildNodes;
+                        XmlNodeList ListaDocRel = ListaPagos.Item(0).ChildNodes.Item(i).ChildNodes;
                         for (int j = 0; j < ListaDocRel.Count; j++, d++)
                         {
                             Paso = "Get Doc Relacionados 1.1  i,J = " + i.ToString().Trim() + "," + j.ToString().Trim();
